@@ -1,0 +1,412 @@
+  using System;
+  using WelteZa.Common;
+  using WelteZa.Processing.Clusters.Settings.WPF;
+  using WelteZa.Processing.Clusters.WPF;
+
+  namespace WelteZa.Processing.Clusters.WPF
+  {
+      internal static class LevelValueAccessor
+      {
+          /// <summary>
+          /// Updates a level cell's text and histogram bar. A null cluster returns without touching
+          /// the cell, so it keeps its previous content.
+          /// </summary>
+          internal static void UpdateTarget(ExClusterValue target, ICluster cluster)
+          {
+              if (cluster is null)
+              {
+                  return;
+              }
+
+              var clusterLevels = cluster.Levels;
+              var level = target.Level;
+
+              // A cell with no level is blanked and no histogram is computed for it.
+              if (level is null)
+              {
+                  target.ScaleFormat = ScaleFormat.None;
+                  target.Text = string.Empty;
+                  return;
+              }
+
+              var settings = target.Settings;
+              // Text is set before the histogram check so values still show when the bar is turned
+              // off.
+              UpdateTargetText(target, settings.Type);
+
+              // With the histogram turned off only the colour is reset; ScaleFactor keeps its last
+              // value.
+              if (!target.HistogramEnabled)
+              {
+                  target.ScaleFormat = ScaleFormat.None;
+                  return;
+              }
+
+              // This switch mirrors GetScaleFormat and GetScaleFactor below; a new fill type must
+              // be added to all three, plus UpdateTargetText.
+              switch (settings.Type)
+              {
+                  case ClusterFillOptionType.OhlcBar:
+                  {
+                      var openPrice = clusterLevels.OpenLevel.Price;
+                      var closePrice = clusterLevels.CloseLevel.Price;
+                      // The bar colour follows the whole cluster's direction: close above open is
+                      // Buy, below is Sell, equal is Neutral.
+                      target.ScaleFormat = closePrice == openPrice ? ScaleFormat.Neutral : (
+                          closePrice > openPrice ? ScaleFormat.Buy : ScaleFormat.Sell
+                      );
+                      // Levels between the open and close prices are fully filled and all other
+                      // levels are empty, which draws a candle body.
+                      target.ScaleFactor = level.Price.InRange(openPrice, closePrice) ? 1f : 0;
+                      break;
+                  }
+
+                  case ClusterFillOptionType.IntensityTotal:
+                  {
+                      target.ScaleFormat = ScaleFormat.Neutral;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.Intensity, cluster.Intensity.Total).PercentOfTotal(level.IntensityTotal);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.IntensityBuy:
+                  {
+                      target.ScaleFormat = ScaleFormat.Buy;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.IntensityBuy, cluster.Intensity.BuyCount).PercentOfTotal(level.IntensityBuy);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.IntensitySell:
+                  {
+                      target.ScaleFormat = ScaleFormat.Sell;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.IntensitySell, cluster.Intensity.SellCount).PercentOfTotal(level.IntensitySell);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.TimeDuration:
+                  {
+                      target.ScaleFormat = ScaleFormat.Neutral;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.TimeDuration, cluster.Time.Duration).PercentOfTotal(level.Time.Duration);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.TradesTotal:
+                  {
+                      target.ScaleFormat = ScaleFormat.Neutral;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.TradesCount, cluster.Trades.Total).PercentOfTotal(level.Trades.Total);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.TradesBuy:
+                  {
+                      target.ScaleFormat = ScaleFormat.Buy;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.TradesBuy, cluster.Trades.BuyCount).PercentOfTotal(level.Trades.BuyCount);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.TradesSell:
+                  {
+                      target.ScaleFormat = ScaleFormat.Sell;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.TradesSell, cluster.Trades.SellCount).PercentOfTotal(level.Trades.SellCount);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.VolumesTotal:
+                  {
+                      target.ScaleFormat = ScaleFormat.Neutral;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.Volume, cluster.Volumes.Total).PercentOfTotal(level.Volumes.Total);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.VolumesDelta:
+                  {
+                      // The bar length uses the absolute delta so sell-heavy levels get bars of
+                      // the same length, with colour giving the sign.
+                      var delta = level.Volumes.DeltaVolume;
+                      var deltaAbs = Math.Abs(delta);
+
+                      target.ScaleFormat = delta == 0 ? ScaleFormat.Neutral : (
+                          delta > 0 ? ScaleFormat.Buy : ScaleFormat.Sell
+                      );
+                      // In Cluster mode the total is the cluster's signed net delta.
+                      // PercentOfTotal takes the absolute value of the ratio and caps it at 1, so
+                      // a level can show a full bar when buys and sells nearly cancel across the
+                      // cluster.
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.MaxVolumeDelta, cluster.Volumes.DeltaVolume).PercentOfTotal(deltaAbs);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.VolumesBuy:
+                  {
+                      target.ScaleFormat = ScaleFormat.Buy;
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.VolumeBuy, cluster.Volumes.BuyVolume).PercentOfTotal(level.Volumes.BuyVolume);
+                      break;
+                  }
+
+                  case ClusterFillOptionType.VolumesSell:
+                  {
+                      target.ScaleFormat = ScaleFormat.Sell;
+                      target.ScaleFactor = target.Settings.GetHistogramTotal(clusterLevels.Max.VolumeSell, cluster.Volumes.SellVolume).PercentOfTotal(level.Volumes.SellVolume);
+                      break;
+                  }
+
+                  default:
+                      throw new NotSupportedException($"Type '{target.Settings.Type}' is not supported");
+              }
+          }
+
+          /// <summary>
+          /// Sets only the displayed text for a level. The level must not be null because it is
+          /// dereferenced without a check.
+          /// </summary>
+          internal static void UpdateTargetText(ExClusterValue target, ClusterFillOptionType fillOptionType)
+          {
+              var level = target.Level;
+
+              switch (fillOptionType)
+              {
+                  case ClusterFillOptionType.OhlcBar:
+                  {
+                      target.Text = level.Price.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.IntensityTotal:
+                  {
+                      target.Text = level.IntensityTotal.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.IntensityBuy:
+                  {
+                      target.Text = level.IntensityBuy.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.IntensitySell:
+                  {
+                      target.Text = level.IntensitySell.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.TimeDuration:
+                  {
+                      // The "# ###ms" pattern drops leading digits for zero, so zero is written
+                      // out explicitly; 12345 becomes "12 345ms".
+                      target.Text = level.Time.Duration == 0 ? "0ms" : level.Time.Duration.ToString("# ###ms");
+                      break;
+                  }
+
+                  case ClusterFillOptionType.TradesTotal:
+                  {
+                      target.Text = level.Trades.Total.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.TradesBuy:
+                  {
+                      target.Text = level.Trades.BuyCount.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.TradesSell:
+                  {
+                      target.Text = level.Trades.SellCount.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.VolumesTotal:
+                  {
+                      target.Text = level.Volumes.Total.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.VolumesDelta:
+                  {
+                      // A zero decimal can keep its scale, such as 0.00; Normalize strips it so
+                      // the cell shows "0".
+                      var volume = level.Volumes.DeltaVolume == 0 ? level.Volumes.DeltaVolume.Normalize() : level.Volumes.DeltaVolume;
+                      target.Text = volume.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.VolumesBuy:
+                  {
+                      target.Text = level.Volumes.BuyVolume.ToString();
+                      break;
+                  }
+
+                  case ClusterFillOptionType.VolumesSell:
+                  {
+                      target.Text = level.Volumes.SellVolume.ToString();
+                      break;
+                  }
+
+                  default:
+                      throw new NotSupportedException($"Type '{fillOptionType}' is not supported");
+              }
+          }
+
+          /// <summary>
+          /// Works out the colour independently of a control, and must agree with the switch in
+          /// UpdateTarget.
+          /// </summary>
+          internal static ScaleFormat GetScaleFormat(this ClusterFillOptionValueSettings source, IClusterLevel level, ICluster cluster)
+          {
+              var clusterLevels = cluster.Levels;
+
+              switch (source.Type)
+              {
+                  case ClusterFillOptionType.OhlcBar:
+                  {
+                      var openPrice = clusterLevels.OpenLevel.Price;
+                      var closePrice = clusterLevels.CloseLevel.Price;
+                      return closePrice == openPrice ? ScaleFormat.Neutral : (
+                          closePrice > openPrice ? ScaleFormat.Buy : ScaleFormat.Sell
+                      );
+                  }
+
+                  case ClusterFillOptionType.IntensityTotal:
+                  case ClusterFillOptionType.TimeDuration:
+                  case ClusterFillOptionType.TradesTotal:
+                  case ClusterFillOptionType.VolumesTotal:
+                  {
+                      return ScaleFormat.Neutral;
+                  }
+
+                  case ClusterFillOptionType.IntensityBuy:
+                  case ClusterFillOptionType.TradesBuy:
+                  case ClusterFillOptionType.VolumesBuy:
+                  {
+                      return ScaleFormat.Buy;
+                  }
+
+                  case ClusterFillOptionType.IntensitySell:
+                  case ClusterFillOptionType.TradesSell:
+                  case ClusterFillOptionType.VolumesSell:
+                  {
+                      return ScaleFormat.Sell;
+                  }
+
+                  case ClusterFillOptionType.VolumesDelta:
+                  {
+                      var delta = level.Volumes.DeltaVolume;
+                      return delta == 0 ? ScaleFormat.Neutral : (
+                          delta > 0 ? ScaleFormat.Buy : ScaleFormat.Sell
+                      );
+                  }
+
+                  default:
+                      throw new NotSupportedException($"Type '{source.Type}' is not supported");
+              }
+          }
+
+          /// <summary>
+          /// Works out the bar fill from 0 to 1, with the same scaling as UpdateTarget.
+          /// </summary>
+          internal static float GetScaleFactor(this ClusterFillOptionValueSettings source, IClusterLevel level, ICluster cluster)
+          {
+              var clusterLevels = cluster.Levels;
+              switch (source.Type)
+              {
+                  case ClusterFillOptionType.OhlcBar:
+                  {
+                      var openPrice = clusterLevels.OpenLevel.Price;
+                      var closePrice = clusterLevels.CloseLevel.Price;
+                      return level.Price.InRange(openPrice, closePrice) ? 1f : 0;
+                  }
+
+                  case ClusterFillOptionType.IntensityTotal:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.Intensity, cluster.Intensity.Total).PercentOfTotal(level.IntensityTotal);
+                  }
+
+                  case ClusterFillOptionType.IntensityBuy:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.IntensityBuy, cluster.Intensity.BuyCount).PercentOfTotal(level.IntensityBuy);
+                  }
+
+                  case ClusterFillOptionType.IntensitySell:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.IntensitySell, cluster.Intensity.SellCount).PercentOfTotal(level.IntensitySell);
+                  }
+
+                  case ClusterFillOptionType.TimeDuration:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.TimeDuration, cluster.Time.Duration).PercentOfTotal(level.Time.Duration);
+                  }
+
+                  case ClusterFillOptionType.TradesTotal:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.TradesCount, cluster.Trades.Total).PercentOfTotal(level.Trades.Total);
+                  }
+
+                  case ClusterFillOptionType.TradesBuy:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.TradesBuy, cluster.Trades.BuyCount).PercentOfTotal(level.Trades.BuyCount);
+                  }
+
+                  case ClusterFillOptionType.TradesSell:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.TradesSell, cluster.Trades.SellCount).PercentOfTotal(level.Trades.SellCount);
+                  }
+
+                  case ClusterFillOptionType.VolumesTotal:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.Volume, cluster.Volumes.Total).PercentOfTotal(level.Volumes.Total);
+                  }
+
+                  case ClusterFillOptionType.VolumesDelta:
+                  {
+                      var deltaAbs = Math.Abs(level.Volumes.DeltaVolume);
+                      return source.GetHistogramTotal(clusterLevels.MaxVolumeDelta, cluster.Volumes.DeltaVolume).PercentOfTotal(deltaAbs);
+                  }
+
+                  case ClusterFillOptionType.VolumesBuy:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.VolumeBuy, cluster.Volumes.BuyVolume).PercentOfTotal(level.Volumes.BuyVolume);
+                  }
+
+                  case ClusterFillOptionType.VolumesSell:
+                  {
+                      return source.GetHistogramTotal(clusterLevels.Max.VolumeSell, cluster.Volumes.SellVolume).PercentOfTotal(level.Volumes.SellVolume);
+                  }
+
+                  default:
+                      throw new NotSupportedException($"Type '{source.Type}' is not supported");
+              }
+          }
+
+          /// <summary>
+          /// Picks the value bars are scaled against: the largest level value, the cluster total,
+          /// or a user maximum. None returns 0, and PercentOfTotal turns that into empty bars.
+          /// </summary>
+          private static decimal GetHistogramTotal(this ClusterFillOptionValueSettings source, decimal levelsTotal, decimal clusterTotal)
+          {
+              switch (source.HistogramType)
+              {
+                  case HistogramType.Levels:
+                  {
+                      return levelsTotal;
+                  }
+
+                  case HistogramType.Cluster:
+                  {
+                      return clusterTotal;
+                  }
+
+                  case HistogramType.Custom:
+                  {
+                      return source.CustomHistogramMax;
+                  }
+
+                  case HistogramType.None:
+                  {
+                      return 0;
+                  }
+
+                  default:
+                      throw new NotSupportedException($"Type '{source.HistogramType}' is not supported");
+              }
+          }
+      }
+  }
