@@ -9,8 +9,8 @@ namespace WelteZa.Connectors.TradingBots
         /// </summary>
         public static void Init()
         {
-            LanguageService.Register("/WelteZa.Connectors.TradingBots;component/Localization/TradingBots-Lang.en-US.xaml");
-            LanguageService.Register("/WelteZa.Connectors.TradingBots;component/Localization/TradingBots-Lang.ru-RU.xaml");
+            LanguageService.Current.Register("/WelteZa.Connectors.TradingBots;component/Localization/TradingBots-Lang.en-US.xaml");
+            LanguageService.Current.Register("/WelteZa.Connectors.TradingBots;component/Localization/TradingBots-Lang.ru-RU.xaml");
         }
 
         /// <summary>

@@ -29,5 +29,10 @@ namespace WelteZa.Common.Services
             Directory.CreateDirectory(RootPath);
             return Path.Combine(RootPath, name);
         }
+
+        /// <summary>
+        /// The file service of a file in the data folder.
+        /// </summary>
+        public IFileService GetFileService(string name) => new FileService(GetFilePath(name));
     }
 }
