@@ -1,3 +1,4 @@
+using WelteZa.UI.Localization;
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
@@ -11,6 +12,7 @@ namespace WelteZa.UI.Kit.HotKeys
     internal class HotKeyActionRowViewModel : ExNotifyBase
     {
         private readonly ActionHotKeysSettings model;
+        private bool isHighlighted;
 
         public HotKeyActionRowViewModel(ActionHotKeysSettings model)
         {
@@ -18,11 +20,19 @@ namespace WelteZa.UI.Kit.HotKeys
             this.PrimaryHotKey = new HotKeyCombinationViewModel(model.Primary);
             this.SecondaryHotKey = new HotKeyCombinationViewModel(model.Alternative);
 
+            ResetHotKeyCommand = new DelegateCommand<object>(HandleClickResetHotKeyCommand);
+            ClearHotKeyCommand = new DelegateCommand<object>(HandleClickClearHotKeyCommand);
+
+            HighlightCommand = new DelegateCommand<object>(args => HighlightCommandHandler(args));
+            LostFocusCommand = new DelegateCommand<object>(args => LostFocusCommandHandler(args));
+
             PrimaryHotKey.PropertyChanged += OnHotKeyPropertyChanged;
             SecondaryHotKey.PropertyChanged += OnHotKeyPropertyChanged;
         }
 
         public HotKeyAction Action => this.model.Action;
+
+        public ILocalizationKey ActionNameKey => model.Action.AsLocalizationKey();
 
         public HotKeyCombinationViewModel PrimaryHotKey { get; private set; }
 
@@ -30,9 +40,34 @@ namespace WelteZa.UI.Kit.HotKeys
 
         public Func<HotKeyAction, HotKeyViewModel, MouseButton, string>? Validation { get; set; }
 
-        public string ValidationError => GetValidationErrors();
+        public bool IsHighlighted
+        {
+            get => isHighlighted;
+            set => SetProperty(ref isHighlighted, value);
+        }
+
+        /// <summary>
+        /// Prefixed with the localized action name. Blank messages become empty, so the window
+        /// joins only real errors.
+        /// </summary>
+        public string ValidationError
+        {
+            get
+            {
+                var validationError = GetValidationErrors();
+                return string.IsNullOrWhiteSpace(validationError) ? string.Empty : $"{ActionNameKey.Localize()}: {validationError}";
+            }
+        }
 
         public bool HasChanges => this.model.IsChanged();
+
+        public ICommand ResetHotKeyCommand { get; }
+
+        public ICommand ClearHotKeyCommand { get; }
+
+        public ICommand HighlightCommand { get; }
+
+        public ICommand LostFocusCommand { get; }
 
         public void Update()
         {
@@ -40,6 +75,34 @@ namespace WelteZa.UI.Kit.HotKeys
             this.SecondaryHotKey.Update();
 
             OnPropertyChanged(nameof(this.PrimaryHotKey), nameof(this.SecondaryHotKey), nameof(this.ValidationError), nameof(this.HasChanges));
+        }
+
+        private void HandleClickResetHotKeyCommand(object args)
+        {
+            // Resets storage for this action only, then re-reads the row from the model.
+            HotKeysStorage.Instance.ResetToDefaults(Action);
+            Update();
+        }
+
+        /// <summary>
+        /// Each assignment that changes a value raises a change and revalidates this row.
+        /// </summary>
+        private void HandleClickClearHotKeyCommand(object args)
+        {
+            PrimaryHotKey.KeyboardKey = new HotKeyViewModel(Key.None, ModifierKeys.None);
+            PrimaryHotKey.MouseButton = MouseButton.No;
+            SecondaryHotKey.KeyboardKey = new HotKeyViewModel(Key.None, ModifierKeys.None);
+            SecondaryHotKey.MouseButton = MouseButton.No;
+        }
+
+        private void HighlightCommandHandler(object args)
+        {
+            IsHighlighted = true;
+        }
+
+        private void LostFocusCommandHandler(object args)
+        {
+            IsHighlighted = false;
         }
 
         private void OnHotKeyPropertyChanged(object? sender, PropertyChangedEventArgs e)

@@ -62,8 +62,13 @@ namespace WelteZa.UI.Kit.HotKeys
             {
                 // Throws KeyNotFoundException if the file lacks an action added to the enum later,
                 // because storage holds only loaded sections.
-                storage[actionType].CopyFrom(HotKeysSettingsDefaults.GetValue(actionType));
+                ResetToDefaults(actionType);
             }
+        }
+
+        public void ResetToDefaults(HotKeyAction action)
+        {
+            storage[action].CopyFrom(HotKeysSettingsDefaults.GetValue(action));
         }
 
         public void SaveChanges()

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Input;
 using WelteZa.Common;
 using WelteZa.UI.Kit;
@@ -23,6 +24,16 @@ namespace WelteZa.UI.Kit.HotKeys
         public HotKeysWindow() : base()
         {
             InitializeComponent();
+
+            // Closing runs the view model's ClosingCommand, which may cancel it; a row is
+            // highlighted while one of its editors holds the focus.
+            Closing += (_, e) => (DataContext as HotKeysWindowViewModel)?.ClosingCommand.Execute(e);
+            AddHandler(Keyboard.GotKeyboardFocusEvent, new KeyboardFocusChangedEventHandler((_, e) => GetRow(e)?.HighlightCommand.Execute(null)));
+            AddHandler(Keyboard.LostKeyboardFocusEvent, new KeyboardFocusChangedEventHandler((_, e) => GetRow(e)?.LostFocusCommand.Execute(null)));
         }
+
+        private static HotKeyActionRowViewModel? GetRow(RoutedEventArgs e) => (e.OriginalSource as FrameworkElement)?.DataContext as HotKeyActionRowViewModel;
+
+        private void OnCancelClick(object sender, RoutedEventArgs e) => Close();
     }
 }

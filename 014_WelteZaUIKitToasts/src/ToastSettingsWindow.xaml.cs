@@ -1,6 +1,3 @@
-using WelteZa.UI.Kit.Controls;
-using WelteZa.UI.Kit.Common;
-using WelteZa.UI.Kit.Services;
 using System.Windows.Controls;
 
 
