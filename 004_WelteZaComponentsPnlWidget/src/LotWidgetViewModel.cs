@@ -220,7 +220,7 @@ namespace WelteZa.Components.PnlWidget
             BalanceViewModel.SetInstrumentKey(instrumentKey);
             lotRangeService.SetInstrumentKey(instrumentKey);
 
-            IsShowSwitch = instrumentKey.MarketKey.Exchange == ExchangeType.Spot;
+            IsShowSwitch = instrumentKey.MarketKey.Exchange == ExchangeType.SpotSmartX;
             AccountType = instrumentKey.MarketKey.Exchange;
 
             security = instrumentKey.GetSecurity();

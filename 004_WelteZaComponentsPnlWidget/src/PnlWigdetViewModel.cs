@@ -144,7 +144,7 @@ namespace WelteZa.Components.PnlWidget
             var security = instrumentKey.GetSecurity();
             Symbol = security.BaseActive;
 
-            IsSpotExchange = InstrumentKey.MarketKey.Exchange == ExchangeType.Spot;
+            IsSpotExchange = InstrumentKey.MarketKey.Exchange == ExchangeType.SpotSmartX;
         }
 
         /// <summary>

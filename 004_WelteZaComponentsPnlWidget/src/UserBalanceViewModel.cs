@@ -77,10 +77,10 @@ namespace WelteZa.Components.PnlWidget
             // Both balances are rounded to the price increment, not the quantity increment.
             priceStep = security.Price.Increment;
 
-            BaseActiveEnabled = modes == SecurityBalanceMode.Base || modes == SecurityBalanceMode.Both;
+            BaseActiveEnabled = modes == SecurityBalanceMode.BaseActive || modes == SecurityBalanceMode.Both;
             BaseActive = security.BaseActive;
 
-            QuoteActiveEnabled = modes == SecurityBalanceMode.Quote || modes == SecurityBalanceMode.Both;
+            QuoteActiveEnabled = modes == SecurityBalanceMode.QuoteActive || modes == SecurityBalanceMode.Both;
             QuoteActive = security.QuoteActive;
         }
 

@@ -1,6 +1,5 @@
 using WelteZa.Common;
 using WelteZa.Connectors.Common;
-using WelteZa.Configurations;
 using WelteZa.UI.Kit;
 using System;
 using System.Collections.Generic;

@@ -71,8 +71,8 @@ namespace WelteZa.Components.Trades
       private Brush GetBrush()
          => LevelType switch
          {
-            OrderBookSide.Asks => ExTradesDrawers.AskVolumeIndicatorBrush,
-            OrderBookSide.Bids => ExTradesDrawers.BidVolumeIndicatorBrush,
+            OrderBookSide.Ask => ExTradesDrawers.AskVolumeIndicatorBrush,
+            OrderBookSide.Bid => ExTradesDrawers.BidVolumeIndicatorBrush,
             _ => ExTradesDrawers.TransparentBrush,
          };
    }
