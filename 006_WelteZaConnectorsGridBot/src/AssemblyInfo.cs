@@ -1,8 +1,6 @@
-global using WelteZa.Connectors.Common.Services;
-global using WelteZa.Connectors.Manager.Services;
-
 using System.Resources;
 using System.Runtime.InteropServices;
+using System.Windows;
 using System.Windows.Markup;
 using WelteZa.Common.Services;
 using WelteZa.Common.Settings;

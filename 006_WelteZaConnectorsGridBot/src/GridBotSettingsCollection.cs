@@ -1,5 +1,6 @@
 #nullable enable annotations
 
+using System.IO;
 using WelteZa.Common;
 
 namespace WelteZa.Connectors.GridBot;
@@ -39,8 +40,9 @@ internal static class GridBotSettingsCollection
 
         var json = GridBotSettingsConverter.ToJson(item);
 
-        // Overwrites the previous file under the same name, but a changed instrument symbol gives
-        // a new name and the old file stays.
+        // A changed instrument symbol gives a new name, so the bot's file under the old one goes.
+        foreach (var path in Directory.GetFiles(workingDir, $"*.{item.Id}.json")) File.Delete(path);
+
         File.WriteAllText(GetFileName(item), json);
     }
 

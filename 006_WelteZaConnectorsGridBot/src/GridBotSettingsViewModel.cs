@@ -203,9 +203,12 @@ internal class GridBotSettingsViewModel : ExNotifyBase
         highestStopPrice = model.HighestStopPrice;
         lowestStopPrice = model.LowestStopPrice;
 
+        UpdateInstrumentKey();
+        // The subscription names the bot after its instrument; the saved name is put back.
+        name = model.Name;
+
         IsChanged = false;
 
-        UpdateInstrumentKey();
         // An empty name tells bindings that every property has changed.
         OnPropertyChanged(string.Empty);
 

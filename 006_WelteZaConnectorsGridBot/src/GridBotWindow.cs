@@ -7,7 +7,8 @@ namespace WelteZa.Connectors.GridBot
 {
     public class GridBotOpenCommand : System.Windows.Input.ICommand
     {
-        private readonly GridBotWindow window = new GridBotWindow();
+        // Created at the first open, so that making the command loads no window.
+        private GridBotWindow? window;
         public event EventHandler? CanExecuteChanged;
 
         public bool CanExecute(object? parameter)
@@ -25,6 +26,7 @@ namespace WelteZa.Connectors.GridBot
 
             // Each open discards earlier state with a new view model; the window is reused per
             // command instance.
+            window ??= new GridBotWindow();
             window.DataContext = new GridBotViewModel();
             window.Show();
             CanExecuteChanged?.Invoke(this, EventArgs.Empty);
