@@ -4,8 +4,6 @@ using System.Windows.Input;
 using System;
 using WelteZa.Common;
 using WelteZa.UI.Kit;
-using WelteZa.UI.Kit.Controls;
-using WelteZa.UI.Kit.Windows.CommonDialog;
 using WelteZa.UI.Localization;
 using WelteZa.Connectors.Common;
 

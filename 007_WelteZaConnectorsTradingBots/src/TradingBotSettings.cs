@@ -125,6 +125,8 @@ internal abstract class TradingBotSettings
 		// The file name combines the symbol and strategyId, e.g. "BTCUSDT.SGB17.json". The factory
 		// lookup depends on ".SGB" or ".IGB" appearing in this name.
 		fileName = Path.Combine(TradingBotsManager.WorkingDir, $"{instrumentKey.Symbol}.{strategyId}.json");
+		// The statistics file is named after the same strategy id, so a new bot's statistics are saved too.
+		statistic.FileLoad(this);
 		// Takes only the first character of the exchange name.
 		Name = $"{key.MarketKey.Platform}-{key.MarketKey.Exchange.ToString()[0]} {key.Symbol}";
 		CoerceSettings();

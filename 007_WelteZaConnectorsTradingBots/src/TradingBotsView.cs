@@ -9,7 +9,6 @@ using WelteZa.Common;
 using WelteZa.Connectors.Common;
 using WelteZa.UI.Localization;
 using WelteZa.UI.Kit;
-using WelteZa.UI.Kit.Controls;
 using WelteZa.Common.Services;
 
 namespace WelteZa.Connectors.TradingBots

@@ -331,7 +331,9 @@ namespace Exchange
 			}
 			else
 			{
-				settlement.Free += UpdatePosition(market.Position, order.Side == OrderSide.Buy ? quantity : -quantity, price) - commission;
+				var realized = UpdatePosition(market.Position, order.Side == OrderSide.Buy ? quantity : -quantity, price);
+				order.Pnl += realized;
+				settlement.Free += realized - commission;
 				PositionChanged(market);
 			}
 			balancesChanged.Invoke(settlement);

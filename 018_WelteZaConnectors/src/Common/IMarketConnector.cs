@@ -6,10 +6,9 @@ namespace WelteZa.Connectors.Common
 	/// One connection to the exchange: its state, instruments, market data, the user's account and
 	/// orders. Handlers may be called on any thread.
 	/// </summary>
-	public interface IMarketConnector
+	public interface IMarketConnector : ICommonService
 	{
 		IConnectionKey Key { get; }
-		CommonServiceState State { get; }
 
 		/// <summary>
 		/// True while the account (private) data is authorized.

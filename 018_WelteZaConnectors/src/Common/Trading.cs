@@ -195,6 +195,11 @@ namespace WelteZa.Connectors.Common
 		decimal ExecutedQuantity { get; }
 		decimal ExecutedPrice { get; }
 		decimal Commission { get; }
+
+		/// <summary>
+		/// The PnL that the order's fills realized by reducing the position.
+		/// </summary>
+		decimal Pnl { get; }
 		string? ClientOrderId { get; }
 	}
 
@@ -221,6 +226,7 @@ namespace WelteZa.Connectors.Common
 		public decimal ExecutedQuantity { get; set; }
 		public decimal ExecutedPrice { get; set; }
 		public decimal Commission { get; set; }
+		public decimal Pnl { get; set; }
 		public string? ClientOrderId { get; }
 
 		/// <summary>
