@@ -94,10 +94,10 @@ namespace WelteZa.Processing.Clusters.WPF
             // row middles or along row bottoms instead of row tops.
             switch (alignment)
             {
-                case ClusterGridAlignment.Top:
+                case ClusterGridAlignment.Center:
                     start.Y = ExClusterSuite.LevelHeight / 2;
                     break;
-                case ClusterGridAlignment.Top2:
+                case ClusterGridAlignment.Bottom:
                     start.Y = ExClusterSuite.LevelHeight;
                     break;
             }

@@ -30,7 +30,7 @@
 
               switch (target.Type)
               {
-                  case ClusterLabelType.StartTime:
+                  case ClusterLabelType.FormationTime:
                   {
                       target.ScaleFormat = ScaleFormat.None;
                       target.Label = FormationTime;
@@ -38,7 +38,7 @@
                       break;
                   }
 
-                  case ClusterLabelType.TradesTotal:
+                  case ClusterLabelType.TradesCount:
                   {
                       target.ScaleFormat = ScaleFormat.None;
                       target.Label = TradesCount;
@@ -46,7 +46,7 @@
                       break;
                   }
 
-                  case ClusterLabelType.DeltaRange:
+                  case ClusterLabelType.PriceRange:
                   {
                       target.ScaleFormat = ScaleFormat.None;
                       target.Label = PriceRange;
@@ -63,7 +63,7 @@
                       break;
                   }
 
-                  case ClusterLabelType.VolumesTotal:
+                  case ClusterLabelType.TotalVolumes:
                   {
                       target.ScaleFormat = ScaleFormat.None;
                       target.Label = TotalVolumes;
@@ -71,7 +71,7 @@
                       break;
                   }
 
-                  case ClusterLabelType.VolumesBuy:
+                  case ClusterLabelType.BuyVolumes:
                   {
                       target.ScaleFormat = ScaleFormat.Buy;
                       target.Label = cluster.Volumes.BuyPercent.ToString("G") + "%";
@@ -79,7 +79,7 @@
                       break;
                   }
 
-                  case ClusterLabelType.VolumesSell:
+                  case ClusterLabelType.SellVolumes:
                   {
                       target.ScaleFormat = ScaleFormat.Sell;
                       target.Label = cluster.Volumes.SellPercent.ToString("G") + "%";
@@ -87,7 +87,7 @@
                       break;
                   }
 
-                  case ClusterLabelType.VolumesDelta:
+                  case ClusterLabelType.DeltaVolumes:
                   {
                       // A delta of exactly zero is coloured as Sell, because only a strictly
                       // positive delta selects Buy.
@@ -97,7 +97,7 @@
                       break;
                   }
 
-                  case ClusterLabelType.VolumesAvg:
+                  case ClusterLabelType.AverageVolumes:
                   {
                       target.ScaleFormat = ScaleFormat.None;
                       target.Label = AvgVolumes;

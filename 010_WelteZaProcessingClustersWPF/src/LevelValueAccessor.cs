@@ -46,7 +46,7 @@
               // be added to all three, plus UpdateTargetText.
               switch (settings.Type)
               {
-                  case ClusterFillOptionType.OhlcBar:
+                  case ClusterFillOptionType.Price:
                   {
                       var openPrice = clusterLevels.OpenLevel.Price;
                       var closePrice = clusterLevels.CloseLevel.Price;
@@ -61,7 +61,7 @@
                       break;
                   }
 
-                  case ClusterFillOptionType.IntensityTotal:
+                  case ClusterFillOptionType.Intensity:
                   {
                       target.ScaleFormat = ScaleFormat.Neutral;
                       target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.Intensity, cluster.Intensity.Total).PercentOfTotal(level.IntensityTotal);
@@ -89,7 +89,7 @@
                       break;
                   }
 
-                  case ClusterFillOptionType.TradesTotal:
+                  case ClusterFillOptionType.TradesCount:
                   {
                       target.ScaleFormat = ScaleFormat.Neutral;
                       target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.TradesCount, cluster.Trades.Total).PercentOfTotal(level.Trades.Total);
@@ -110,14 +110,14 @@
                       break;
                   }
 
-                  case ClusterFillOptionType.VolumesTotal:
+                  case ClusterFillOptionType.Volume:
                   {
                       target.ScaleFormat = ScaleFormat.Neutral;
                       target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.Volume, cluster.Volumes.Total).PercentOfTotal(level.Volumes.Total);
                       break;
                   }
 
-                  case ClusterFillOptionType.VolumesDelta:
+                  case ClusterFillOptionType.VolumeDelta:
                   {
                       // The bar length uses the absolute delta so sell-heavy levels get bars of
                       // the same length, with colour giving the sign.
@@ -135,14 +135,14 @@
                       break;
                   }
 
-                  case ClusterFillOptionType.VolumesBuy:
+                  case ClusterFillOptionType.VolumeBuy:
                   {
                       target.ScaleFormat = ScaleFormat.Buy;
                       target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.Max.VolumeBuy, cluster.Volumes.BuyVolume).PercentOfTotal(level.Volumes.BuyVolume);
                       break;
                   }
 
-                  case ClusterFillOptionType.VolumesSell:
+                  case ClusterFillOptionType.VolumeSell:
                   {
                       target.ScaleFormat = ScaleFormat.Sell;
                       target.ScaleFactor = target.Settings.GetHistogramTotal(clusterLevels.Max.VolumeSell, cluster.Volumes.SellVolume).PercentOfTotal(level.Volumes.SellVolume);
@@ -164,13 +164,13 @@
 
               switch (fillOptionType)
               {
-                  case ClusterFillOptionType.OhlcBar:
+                  case ClusterFillOptionType.Price:
                   {
                       target.Text = level.Price.ToString();
                       break;
                   }
 
-                  case ClusterFillOptionType.IntensityTotal:
+                  case ClusterFillOptionType.Intensity:
                   {
                       target.Text = level.IntensityTotal.ToString();
                       break;
@@ -196,7 +196,7 @@
                       break;
                   }
 
-                  case ClusterFillOptionType.TradesTotal:
+                  case ClusterFillOptionType.TradesCount:
                   {
                       target.Text = level.Trades.Total.ToString();
                       break;
@@ -214,13 +214,13 @@
                       break;
                   }
 
-                  case ClusterFillOptionType.VolumesTotal:
+                  case ClusterFillOptionType.Volume:
                   {
                       target.Text = level.Volumes.Total.ToString();
                       break;
                   }
 
-                  case ClusterFillOptionType.VolumesDelta:
+                  case ClusterFillOptionType.VolumeDelta:
                   {
                       // A zero decimal can keep its scale, such as 0.00; Normalize strips it so
                       // the cell shows "0".
@@ -229,13 +229,13 @@
                       break;
                   }
 
-                  case ClusterFillOptionType.VolumesBuy:
+                  case ClusterFillOptionType.VolumeBuy:
                   {
                       target.Text = level.Volumes.BuyVolume.ToString();
                       break;
                   }
 
-                  case ClusterFillOptionType.VolumesSell:
+                  case ClusterFillOptionType.VolumeSell:
                   {
                       target.Text = level.Volumes.SellVolume.ToString();
                       break;
@@ -256,7 +256,7 @@
 
               switch (source.Type)
               {
-                  case ClusterFillOptionType.OhlcBar:
+                  case ClusterFillOptionType.Price:
                   {
                       var openPrice = clusterLevels.OpenLevel.Price;
                       var closePrice = clusterLevels.CloseLevel.Price;
@@ -265,29 +265,29 @@
                       );
                   }
 
-                  case ClusterFillOptionType.IntensityTotal:
+                  case ClusterFillOptionType.Intensity:
                   case ClusterFillOptionType.TimeDuration:
-                  case ClusterFillOptionType.TradesTotal:
-                  case ClusterFillOptionType.VolumesTotal:
+                  case ClusterFillOptionType.TradesCount:
+                  case ClusterFillOptionType.Volume:
                   {
                       return ScaleFormat.Neutral;
                   }
 
                   case ClusterFillOptionType.IntensityBuy:
                   case ClusterFillOptionType.TradesBuy:
-                  case ClusterFillOptionType.VolumesBuy:
+                  case ClusterFillOptionType.VolumeBuy:
                   {
                       return ScaleFormat.Buy;
                   }
 
                   case ClusterFillOptionType.IntensitySell:
                   case ClusterFillOptionType.TradesSell:
-                  case ClusterFillOptionType.VolumesSell:
+                  case ClusterFillOptionType.VolumeSell:
                   {
                       return ScaleFormat.Sell;
                   }
 
-                  case ClusterFillOptionType.VolumesDelta:
+                  case ClusterFillOptionType.VolumeDelta:
                   {
                       var delta = level.Volumes.DeltaVolume;
                       return delta == 0 ? ScaleFormat.Neutral : (
@@ -308,14 +308,14 @@
               var clusterLevels = cluster.Levels;
               switch (source.Type)
               {
-                  case ClusterFillOptionType.OhlcBar:
+                  case ClusterFillOptionType.Price:
                   {
                       var openPrice = clusterLevels.OpenLevel.Price;
                       var closePrice = clusterLevels.CloseLevel.Price;
                       return level.Price.InRange(openPrice, closePrice) ? 1f : 0;
                   }
 
-                  case ClusterFillOptionType.IntensityTotal:
+                  case ClusterFillOptionType.Intensity:
                   {
                       return source.GetHistogramTotal(clusterLevels.Max.Intensity, cluster.Intensity.Total).PercentOfTotal(level.IntensityTotal);
                   }
@@ -335,7 +335,7 @@
                       return source.GetHistogramTotal(clusterLevels.Max.TimeDuration, cluster.Time.Duration).PercentOfTotal(level.Time.Duration);
                   }
 
-                  case ClusterFillOptionType.TradesTotal:
+                  case ClusterFillOptionType.TradesCount:
                   {
                       return source.GetHistogramTotal(clusterLevels.Max.TradesCount, cluster.Trades.Total).PercentOfTotal(level.Trades.Total);
                   }
@@ -350,23 +350,23 @@
                       return source.GetHistogramTotal(clusterLevels.Max.TradesSell, cluster.Trades.SellCount).PercentOfTotal(level.Trades.SellCount);
                   }
 
-                  case ClusterFillOptionType.VolumesTotal:
+                  case ClusterFillOptionType.Volume:
                   {
                       return source.GetHistogramTotal(clusterLevels.Max.Volume, cluster.Volumes.Total).PercentOfTotal(level.Volumes.Total);
                   }
 
-                  case ClusterFillOptionType.VolumesDelta:
+                  case ClusterFillOptionType.VolumeDelta:
                   {
                       var deltaAbs = Math.Abs(level.Volumes.DeltaVolume);
                       return source.GetHistogramTotal(clusterLevels.MaxVolumeDelta, cluster.Volumes.DeltaVolume).PercentOfTotal(deltaAbs);
                   }
 
-                  case ClusterFillOptionType.VolumesBuy:
+                  case ClusterFillOptionType.VolumeBuy:
                   {
                       return source.GetHistogramTotal(clusterLevels.Max.VolumeBuy, cluster.Volumes.BuyVolume).PercentOfTotal(level.Volumes.BuyVolume);
                   }
 
-                  case ClusterFillOptionType.VolumesSell:
+                  case ClusterFillOptionType.VolumeSell:
                   {
                       return source.GetHistogramTotal(clusterLevels.Max.VolumeSell, cluster.Volumes.SellVolume).PercentOfTotal(level.Volumes.SellVolume);
                   }
@@ -384,17 +384,17 @@
           {
               switch (source.HistogramType)
               {
-                  case HistogramType.Levels:
+                  case HistogramType.LevelMax:
                   {
                       return levelsTotal;
                   }
 
-                  case HistogramType.Cluster:
+                  case HistogramType.ClusterMax:
                   {
                       return clusterTotal;
                   }
 
-                  case HistogramType.Custom:
+                  case HistogramType.CustomMax:
                   {
                       return source.CustomHistogramMax;
                   }
