@@ -33,4 +33,29 @@ public partial class UserTablesManager : IUserTablesManager
     public ITabDocument GetUserDealsTable() => new UserDealsTabViewModel();
 
     public ITabDocument GetUserOrdersTable() => new UserOrdersTabViewModel();
+
+    /// <summary>
+    /// A row of the positions table opens a trading tab for its instrument.
+    /// </summary>
+    public ITabDocument GetUserPositionsTable()
+    {
+        var tabViewModel = new UserPositionsTabViewModel();
+        tabViewModel.UserPositionsTable.SetOpenHandler(tradingTabManager.AddTradingTab);
+        return tabViewModel;
+    }
+
+    /// <summary>
+    /// A row of the watchlist opens a trading tab for its instrument.
+    /// </summary>
+    public ITabDocument GetWatchlistTable(IEnumerable<IInstrumentKey>? instruments = null)
+    {
+        var tabViewModel = new WatchlistTabViewModel();
+        tabViewModel.WatchlistTable.SetOpenHandler(tradingTabManager.AddTradingTab);
+        if (instruments != null)
+        {
+            tabViewModel.AddSymbols(instruments);
+        }
+
+        return tabViewModel;
+    }
 }

@@ -12,6 +12,7 @@ namespace Prism.Ioc
 	{
 		IContainerRegistry RegisterSingleton<T>();
 		IContainerRegistry RegisterSingleton<TFrom, TTo>() where TTo : TFrom;
+		IContainerRegistry RegisterInstance<T>(T instance);
 	}
 }
 
@@ -42,6 +43,12 @@ namespace Prism.Unity
 		public IContainerRegistry RegisterSingleton<TFrom, TTo>() where TTo : TFrom
 		{
 			Instance.RegisterSingleton<TFrom, TTo>();
+			return this;
+		}
+
+		public IContainerRegistry RegisterInstance<T>(T instance)
+		{
+			Instance.RegisterInstance(instance);
 			return this;
 		}
 	}
