@@ -1,4 +1,7 @@
+using WelteZa.Common;
+using WelteZa.Components.Basis;
 using WelteZa.Connectors.Common;
+using WelteZa.Connectors.Manager.WPF;
 using WelteZa.Processing.Clusters.WPF;
 
 namespace WelteZa.TradingTab;

@@ -11,7 +11,6 @@ namespace WelteZa.TradingTab;
 [Obfuscation]
 internal class DomControlBoxViewModel : ControlBoxViewModel
 {
-    [Obfuscation]
     public DomControlBoxViewModel()
     {
         AttachDispose(DomSettings = new());

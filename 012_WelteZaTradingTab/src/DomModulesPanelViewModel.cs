@@ -1,6 +1,8 @@
+using WelteZa.Common;
 using WelteZa.Common.Settings;
 using WelteZa.Components.DomModules;
 using WelteZa.Connectors.Common;
+using WelteZa.Connectors.Manager.WPF;
 using WelteZa.UI.Kit;
 
 namespace WelteZa.TradingTab;

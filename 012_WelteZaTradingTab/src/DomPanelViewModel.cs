@@ -4,6 +4,7 @@ using WelteZa.Common.Settings;
 using WelteZa.Components.DOM;
 using WelteZa.Components.Multiplicator;
 using WelteZa.Connectors.Common;
+using WelteZa.Connectors.Manager.WPF;
 
 namespace WelteZa.TradingTab;
 

@@ -1,5 +1,6 @@
 using WelteZa.Common.Settings;
 using WelteZa.Connectors.Common;
+using WelteZa.Connectors.Manager.WPF;
 using WelteZa.UI.Kit;
 
 namespace WelteZa.TradingTab;

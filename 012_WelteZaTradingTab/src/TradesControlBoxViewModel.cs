@@ -10,7 +10,6 @@ namespace WelteZa.TradingTab;
 /// </summary>
 public class TradesControlBoxViewModel : ControlBoxViewModel
 {
-    [Obfuscation]
     public TradesControlBoxViewModel()
     {
         AttachDispose(Settings = new());

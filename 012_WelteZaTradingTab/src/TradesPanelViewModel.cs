@@ -1,5 +1,7 @@
+using WelteZa.Common;
 using WelteZa.Components.Trades;
 using WelteZa.Connectors.Common;
+using WelteZa.Connectors.Manager.WPF;
 using WelteZa.UI.Kit;
 
 namespace WelteZa.TradingTab;

@@ -1,0 +1,130 @@
+using Prism.Unity;
+using WelteZa.Common.Services;
+using WelteZa.Components.DOM;
+using WelteZa.Components.DomModules;
+using WelteZa.Connectors.Common;
+using WelteZa.Core;
+using WelteZa.TradingTab;
+
+namespace WelteZa.Tests;
+
+[Collection("Exchange")]
+public class TradingTabTests
+{
+    private static IInstrumentKey Key()
+    {
+        var key = SimExchange.Key(ExchangeType.FuturesSmartX, "BTCUSDT");
+        SimExchange.Connector.SetPrice(key, 30000);
+        return key;
+    }
+
+    private static IEnumerable<Type> PanelTypes(TradingTabViewModel tab) => tab.Panels.Select(x => x.GetType());
+
+    /// <summary>
+    /// The tab as the program joins it: the core module's layout service, the tab type the trading
+    /// tab module registers, and the service's menus (the module's RegisterTypes merges WPF
+    /// resources, so the service is made here). The trades tape panel loads WPF and is left out.
+    /// </summary>
+    [Fact]
+    public void TabOpensWithDomAddsPanelsFromMenusKeepsThemInStepAndIsRestored()
+    {
+        var key = Key();
+        var container = new UnityContainerExtension();
+        new CoreModule().RegisterTypes(container);
+        new TradingTabModule().OnInitialized(container);
+        var layout = container.Resolve<LayoutService>();
+        var service = new TradingTabService(layout);
+
+        service.AddTradingTab(key);
+        var tab = Assert.IsType<TradingTabViewModel>(layout.ActiveTab);
+        Assert.Equal(new[] { typeof(DomPanelViewModel), typeof(FakePanelViewModel) }, PanelTypes(tab));
+        var dom = (DomPanelViewModel)tab.Panels.First();
+        dom.Multiplicator.Multiplicator = 5;
+        dom.Dom.Settings.LabelRoundLevel = 4;
+
+        // Clusters, then the Ax module: the filler goes, and each new panel starts in step.
+        service.TradingMenuItems.ElementAt(1).Command.Execute(null);
+        service.ModuleMenuItems.First().Command.Execute(null);
+        Assert.Equal(new[] { typeof(DomPanelViewModel), typeof(ClustersPanelViewModel), typeof(DomModulesPanelViewModel) }, PanelTypes(tab));
+        var clusters = (ClustersPanelViewModel)tab.Panels.ElementAt(1);
+        var module = (DomModulesPanelViewModel)tab.Panels.ElementAt(2);
+        Assert.IsType<DomModuleAxViewModel>(module.DomModule);
+        Assert.Same(dom.GetTrackRange(), module.TrackRange);
+        Assert.Equal(5, module.DomModule.Multiplicator);
+        Assert.Equal(4, clusters.GridSize);
+        Assert.Equal(4, module.GridSize);
+        Assert.Equal(dom.TradingQuantity, module.TradingQuantity);
+
+        // Later changes reach the panels already there.
+        dom.Multiplicator.Multiplicator = 10;
+        dom.Dom.Settings.LabelRoundLevel = 2;
+        tab.PnlWidget.LotWidget.SetByIndex(2);
+        Assert.Equal(10, dom.Dom.Multiplicator);
+        Assert.Equal(10, module.DomModule.Multiplicator);
+        Assert.Equal(2, clusters.GridSize);
+        Assert.Equal(2, module.GridSize);
+        Assert.Equal(tab.PnlWidget.LotWidget.OrderVolumeRows[2].BaseActive, dom.TradingQuantity);
+        Assert.Equal(dom.TradingQuantity, module.TradingQuantity);
+
+        layout.SaveTabs();
+        var saved = new StateSettings();
+        saved.SetFileService(FileServiceManager.Default.GetFileService(typeof(StateSettings).FullName + ".json"));
+        saved.Load();
+        using var restored = new TradingTabViewModel();
+        restored.SetSettings(saved.GetSections<TradingTabState>().Single());
+
+        Assert.Equal(key, restored.InstrumentKey);
+        Assert.Equal(PanelTypes(tab), PanelTypes(restored));
+        Assert.Equal(tab.Panels.Select(x => x.TabName), restored.Panels.Select(x => x.TabName));
+        var restoredModule = (DomModulesPanelViewModel)restored.Panels.ElementAt(2);
+        Assert.IsType<DomModuleAxViewModel>(restoredModule.DomModule);
+        Assert.Equal(10, restoredModule.DomModule.Multiplicator);
+        Assert.Equal(2, ((ClustersPanelViewModel)restored.Panels.ElementAt(1)).GridSize);
+        Assert.Same(((DomPanelViewModel)restored.Panels.First()).GetTrackRange(), restoredModule.TrackRange);
+        layout.Close(tab);
+    }
+
+    [Fact]
+    public void ClosedPanelLeavesTabAndStateAndALonePanelGetsAFiller()
+    {
+        var key = Key();
+        using var tab = new TradingTabViewModel();
+        var state = new TradingTabState { InstrumentKey = key };
+        tab.SetInstrumentKey(key);
+        tab.SetSettings(state, true);
+        var dom = new DomViewModel();
+        dom.SetInstrumentKey(key);
+        var module = new DomModuleTxViewModel();
+        module.SetInstrumentKey(key);
+
+        tab.AddNewPanels(dom, module);
+        Assert.Equal(new[] { "DOM", "DomModulesTx" }, state.GetSections<TradingTabPanelState>().Select(x => x.PanelType));
+        Assert.False(tab.Panels.First().AllowClose);
+
+        tab.Panels.Last().CloseCommand.Execute(null);
+        Assert.Equal(new[] { typeof(DomPanelViewModel), typeof(FakePanelViewModel) }, PanelTypes(tab));
+        Assert.Equal(new[] { "DOM", "Fake" }, state.GetSections<TradingTabPanelState>().Select(x => x.PanelType));
+    }
+
+    [Fact]
+    public void SavedPanelTypesMapBackAndUnknownOnesAreSkippedOrRefused()
+    {
+        var key = Key();
+        foreach (var type in new[] { DomModulesPanelViewModel.PanelTypeAIx, DomModulesPanelViewModel.PanelTypeAx, DomModulesPanelViewModel.PanelTypeIx, DomModulesPanelViewModel.PanelTypeTx })
+        {
+            using var panel = Assert.IsType<DomModulesPanelViewModel>(type.CreatePanelByType());
+            panel.InitializeViewModel(type, key);
+            Assert.Equal(type, DomModulesPanelViewModel.PanelTypeByModel(panel.DomModule));
+        }
+
+        Assert.Null("Unknown".CreatePanelByType());
+        Assert.Null(((string?)null).CreatePanelByType());
+        using var panels = new PanelViewModelsCollection();
+        panels.AddExistingPanel(key, new TradingTabPanelState { PanelType = "Unknown" });
+        Assert.Empty(panels);
+
+        using var modules = new DomModulesPanelViewModel();
+        Assert.Throws<ArgumentOutOfRangeException>(() => modules.InitializeViewModel("DomModulesXx", key));
+        Assert.Throws<NotSupportedException>(() => modules.SetInstrumentKey(key));
+    }
+}
