@@ -25,39 +25,12 @@ namespace Prism.Modularity
 
 	public interface IModuleCatalog
 	{
-		IEnumerable<ModuleInfo> Modules { get; }
-		IModuleCatalog AddModule(ModuleInfo moduleInfo);
 	}
 
 	/// <summary>
-	/// The modules added, in order; the application registers and initializes each one after those
-	/// that it depends on.
+	/// The program registers and initializes its modules itself, so the catalog stays empty.
 	/// </summary>
 	public class ModuleCatalog : IModuleCatalog
 	{
-		private readonly List<ModuleInfo> modules = new List<ModuleInfo>();
-
-		public IEnumerable<ModuleInfo> Modules => modules;
-
-		public IModuleCatalog AddModule(ModuleInfo moduleInfo)
-		{
-			modules.Add(moduleInfo);
-			return this;
-		}
-
-		internal IEnumerable<ModuleInfo> Ordered()
-		{
-			var done = new List<ModuleInfo>();
-			void Visit(ModuleInfo info)
-			{
-				if(done.Contains(info))
-					return;
-				foreach(var name in info.DependsOn)
-					Visit(modules.First(x => x.ModuleName == name));
-				done.Add(info);
-			}
-			modules.ForEach(Visit);
-			return done;
-		}
 	}
 }

@@ -9,14 +9,12 @@ using Prism.Modularity;
 namespace Prism.Unity
 {
 	/// <summary>
-	/// On startup: the container, RegisterTypes, the module catalog's modules registered, then
-	/// Initialize, which creates and shows the shell and initializes the modules.
+	/// On startup: the container, RegisterTypes, the module catalog, then Initialize, which creates
+	/// and shows the shell.
 	/// </summary>
 	public abstract class PrismApplication : Application
 	{
 		private readonly UnityContainerExtension container = new UnityContainerExtension();
-		private IModuleCatalog moduleCatalog = null!;
-		private List<IModule>? modules;
 
 		public IContainerProvider Container => container;
 
@@ -30,9 +28,7 @@ namespace Prism.Unity
 		{
 			base.OnStartup(e);
 			RegisterTypes(container);
-			moduleCatalog = CreateModuleCatalog();
-			foreach(var module in Modules())
-				module.RegisterTypes(container);
+			CreateModuleCatalog();
 			Initialize();
 		}
 
@@ -44,14 +40,6 @@ namespace Prism.Unity
 				MainWindow = shell;
 				shell.Show();
 			}
-			foreach(var module in Modules())
-				module.OnInitialized(container);
-		}
-
-		private List<IModule> Modules()
-		{
-			var infos = moduleCatalog is ModuleCatalog catalog ? catalog.Ordered() : moduleCatalog.Modules;
-			return modules ??= infos.Select(x => (IModule)Activator.CreateInstance(Type.GetType(x.ModuleType, true)!)!).ToList();
 		}
 	}
 }
