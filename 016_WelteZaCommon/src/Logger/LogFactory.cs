@@ -35,15 +35,11 @@ namespace WelteZa.Logger
             }
         }
 
+        /// <summary>
+        /// Writes the buffered lines and lets go of the file, so that it can be copied; the next
+        /// line opens it again.
+        /// </summary>
         public static void Flush()
-        {
-            lock (SyncRoot)
-            {
-                writer?.Flush();
-            }
-        }
-
-        public static void Shutdown()
         {
             lock (SyncRoot)
             {
@@ -51,6 +47,8 @@ namespace WelteZa.Logger
                 writer = null;
             }
         }
+
+        public static void Shutdown() => Flush();
 
         internal static void Write(string level, string name, string message)
         {
