@@ -21,13 +21,14 @@ internal class TradeItemsUpdater : BaseUpdater
     public override void SetSettings(TradesSettings settings)
     {
         // The handler on the previous settings object is detached, so old settings no longer push
-        // changes into this list.
+        // changes into this list; the new settings are in effect at once.
         settingsHandler?.Dispose();
 
         base.SetSettings(settings);
 
         trades.GetRadius = settings.GetRadius;
         settingsHandler = settings.AddChangedHandler(SettingsHandler);
+        SettingsHandler(settings);
     }
 
     public void Update(bool force)

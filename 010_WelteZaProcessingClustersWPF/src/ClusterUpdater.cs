@@ -183,9 +183,9 @@ namespace WelteZa.Processing.Clusters.WPF
 
 		private void OnTrackRangeChanged()
 		{
-			// The local range is rebuilt when the ladder switches between matching and not matching
-			// the level count, and follows the ladder on each change while they match.
-			if (FieldHelper.SetValue(ref useDomTrackRange, levelsCount == domTrackRange.Count) || useDomTrackRange)
+			// The local range is rebuilt only when the ladder switches between matching and not
+			// matching the level count.
+			if (FieldHelper.SetValue(ref useDomTrackRange, levelsCount == domTrackRange.Count))
 			{
 				localTrackRange = (TrackRange)domTrackRange.ScaleTo(levelsCount);
 			}

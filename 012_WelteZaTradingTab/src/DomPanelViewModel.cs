@@ -66,7 +66,7 @@ internal class DomPanelViewModel : PanelViewModel, IHasTradingQuantity
     internal override void SetViewModel(InstrumentViewModel viewModel)
     {
         AttachDispose(domViewModel = (DomViewModel)viewModel);
-        domViewModel.FontSize = GeneralSettings.FontSize;
+        GeneralSettingsChanged(GeneralSettings);
         OnPropertyChanged(nameof(Dom));
 
         domControlBoxViewModel.DomSettings = domViewModel.Settings;

@@ -58,7 +58,7 @@ internal class TradesPanelViewModel : PanelViewModel, IHasTrackRange, IHasMultip
     internal override void SetViewModel(InstrumentViewModel viewModel)
     {
         AttachDispose(tradesViewModel = (TradesViewModel)viewModel);
-        tradesViewModel.FontSize = GeneralSettings.FontSize;
+        GeneralSettingsChanged(GeneralSettings);
         // The notification uses the panel type string rather than the Trades property name.
         OnPropertyChanged(PanelType);
 

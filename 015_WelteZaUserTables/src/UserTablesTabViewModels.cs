@@ -11,6 +11,7 @@ using WelteZa.Tables.UserDeals;
 using WelteZa.Tables.UserOrders;
 using WelteZa.Tables.UserPositions;
 using WelteZa.Connectors.Common;
+using WelteZa.Connectors.Manager.WPF;
 
 namespace WelteZa.UserTables;
 
@@ -38,7 +39,13 @@ internal class TimeAndSalesTabViewModel : DockingDocument
         // Binds the tab state to the default table; SetTable rebinds it when a different table is
         // supplied.
         StateViewModel = timeAndSalesTable.StateViewModel;
+        SelectInstrumentCommand = new InstrumentsWindowCommand((key, _) => TimeAndSalesTable.SetInstrumentKey(key));
     }
+
+    /// <summary>
+    /// Opens the instrument picker; the chosen instrument feeds the table and is saved with the tab.
+    /// </summary>
+    public InstrumentsWindowCommand SelectInstrumentCommand { get; }
 
     public TimeAndSalesTableViewModel TimeAndSalesTable
     {

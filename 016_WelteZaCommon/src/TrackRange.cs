@@ -5,12 +5,12 @@ using System.Collections.Generic;
 namespace WelteZa.Common
 {
     /// <summary>
-    /// The visible price ladder: Count levels of Step from TopValue down, centred on MidValue.
+    /// The visible price ladder: Count levels of Step from TopValue down, centred on MidValue, the
+    /// level at or just above the value, so that with the book's mid price the best ask lies at or
+    /// above it and the best bid below.
     /// </summary>
-    public interface ITrackRange : IEnumerable<decimal>
+    public interface ITrackRange : IReadOnlyCollection<decimal>
     {
-        int Count { get; }
-
         decimal Step { get; }
 
         decimal MidValue { get; }
@@ -25,7 +25,8 @@ namespace WelteZa.Common
         bool IsCalculated { get; }
 
         /// <summary>
-        /// A new range of the given count with this step and centre.
+        /// This range when the count is its own, else a new range of the count with this step and
+        /// centre.
         /// </summary>
         ITrackRange ScaleTo(int count);
 
@@ -79,6 +80,9 @@ namespace WelteZa.Common
 
         public ITrackRange ScaleTo(int count)
         {
+            if (count == Count)
+                return this;
+
             var range = new TrackRange(count) { Step = Step, value = value };
             range.Calculate();
             return range;
@@ -104,7 +108,7 @@ namespace WelteZa.Common
             var bottom = BottomValue;
             if (Step != 0)
             {
-                MidValue = Math.Floor(value / Step) * Step;
+                MidValue = Math.Ceiling(value / Step) * Step;
                 TopValue = MidValue + (Step * (Count / 2));
                 BottomValue = TopValue - (Step * (Count - 1));
             }

@@ -66,7 +66,7 @@ public class TradesTests
             new[] { new OrderBookLevel(99.5m, 4), new OrderBookLevel(99, 5) });
         var range = new TrackRange(100);
         range.SetRange(book.PriceRange);
-        range.SetValue(100);
+        range.SetValue(book.MidPrice);
         var levels = new TradeLevelsCollection { TrackRange = range, GridSize = 2 };
 
         levels.Update(book);
@@ -81,6 +81,22 @@ public class TradesTests
         Assert.Equal(0, levels.GetLevel(98).Volume);
         Assert.True(levels.GetLevel(101).IsGridLevel);
         Assert.False(levels.GetLevel(100.5m).IsGridLevel);
+    }
+
+    [Fact]
+    public void SavedSettingsAreInEffectWhenTheTapeOpens()
+    {
+        var range = new TrackRange(10);
+        range.SetRange(new InclusiveRange(0, 0, 1));
+        range.SetValue(100);
+        var updater = new TradeItemsUpdater { TrackRange = range };
+        TradeItemsCollection? shown = null;
+        using var subscription = updater.SubscribeUpdate(x => shown = x);
+
+        updater.SetSettings(new TradesSettings { UseSegregation = true, DecimalPlaces = 2, ShowConnectorLine = false, ShowAgregateQuantities = true });
+        updater.Update(true);
+
+        Assert.Equal((true, 2, false, true), (shown!.UseSegregation, shown.DecimalPlaces, shown.ShowConnectorLine, shown.ShowAggregatedTrades));
     }
 
     [Fact]

@@ -1,9 +1,12 @@
 using Prism.Unity;
 using WelteZa.Common.Services;
+using WelteZa.Common.Settings;
 using WelteZa.Components.DOM;
 using WelteZa.Components.DomModules;
 using WelteZa.Connectors.Common;
+using WelteZa.Connectors.Manager.WPF;
 using WelteZa.Core;
+using WelteZa.Processing.Clusters.WPF;
 using WelteZa.TradingTab;
 
 namespace WelteZa.Tests;
@@ -21,19 +24,26 @@ public class TradingTabTests
     private static IEnumerable<Type> PanelTypes(TradingTabViewModel tab) => tab.Panels.Select(x => x.GetType());
 
     /// <summary>
-    /// The tab as the program joins it: the core module's layout service, the tab type the trading
-    /// tab module registers, and the service's menus (the module's RegisterTypes merges WPF
-    /// resources, so the service is made here). The trades tape panel loads WPF and is left out.
+    /// The core module's layout service, the tab type the trading tab module registers, and the
+    /// service's menus (the module's RegisterTypes merges WPF resources, so the service is made here).
+    /// </summary>
+    private static (LayoutService Layout, TradingTabService Service) Shell()
+    {
+        var container = new UnityContainerExtension();
+        new CoreModule().RegisterTypes(container);
+        new TradingTabModule().OnInitialized(container);
+        var layout = container.Resolve<LayoutService>();
+        return (layout, new TradingTabService(layout));
+    }
+
+    /// <summary>
+    /// The tab as the program joins it. The trades tape panel loads WPF and is left out.
     /// </summary>
     [Fact]
     public void TabOpensWithDomAddsPanelsFromMenusKeepsThemInStepAndIsRestored()
     {
         var key = Key();
-        var container = new UnityContainerExtension();
-        new CoreModule().RegisterTypes(container);
-        new TradingTabModule().OnInitialized(container);
-        var layout = container.Resolve<LayoutService>();
-        var service = new TradingTabService(layout);
+        var (layout, service) = Shell();
 
         service.AddTradingTab(key);
         var tab = Assert.IsType<TradingTabViewModel>(layout.ActiveTab);
@@ -81,6 +91,57 @@ public class TradingTabTests
         Assert.Equal(10, restoredModule.DomModule.Multiplicator);
         Assert.Equal(2, ((ClustersPanelViewModel)restored.Panels.ElementAt(1)).GridSize);
         Assert.Same(((DomPanelViewModel)restored.Panels.First()).GetTrackRange(), restoredModule.TrackRange);
+        layout.Close(tab);
+    }
+
+    [Fact]
+    public void PickerOpensATabOfTheChosenItemsThatFollowTheSavedGeneralSettings()
+    {
+        var key = Key();
+        var (layout, service) = Shell();
+        var general = CommonSettings.Default<Core.GeneralSettings>();
+        var (autoCenter, mode, wheelStep) = (general.IsAutoCenter, general.DomMode, general.WheelStep);
+        (general.IsAutoCenter, general.DomMode, general.WheelStep) = (false, DomMode.Compact, 4);
+        var picker = (InstrumentsWindowCommand)service.SelectInstrumentCommand;
+
+        picker.SelectItem<ClusterSuiteViewModel>();
+        picker.SelectInstrument(key);
+        (general.IsAutoCenter, general.DomMode, general.WheelStep) = (autoCenter, mode, wheelStep);
+
+        var tab = Assert.IsType<TradingTabViewModel>(layout.ActiveTab);
+        Assert.Equal(key, tab.InstrumentKey);
+        Assert.Equal(new[] { typeof(DomPanelViewModel), typeof(ClustersPanelViewModel) }, PanelTypes(tab));
+        var dom = ((DomPanelViewModel)tab.Panels.First()).Dom;
+        Assert.Equal((false, DomMode.Compact, 4), (dom.UseAutoCenter, dom.Mode, dom.MouseWheelCount));
+        layout.Close(tab);
+    }
+
+    /// <summary>
+    /// At a start the stored tab may come back as the base TabState, before its own state class is
+    /// loaded; the restored tab still writes each edit at once.
+    /// </summary>
+    [Fact]
+    public void RestoredTabWritesEachEditAtOnce()
+    {
+        var key = Key();
+        var (layout, service) = Shell();
+        service.AddTradingTab(key);
+        layout.SaveTabs();
+        layout.Close(layout.ActiveTab!);
+        var file = FileServiceManager.Default.GetFileService(typeof(StateSettings).FullName + ".json");
+        file.Write(file.Read()!.Replace("\"TradingTabState\"", "\"TabState\""));
+        CommonSettings.Default<StateSettings>().Load();
+
+        layout.RestoreTabs();
+        var tab = Assert.IsType<TradingTabViewModel>(layout.ActiveTab);
+        ((DomPanelViewModel)tab.Panels.First()).Multiplicator.Multiplicator = 20;
+
+        var saved = new StateSettings();
+        saved.SetFileService(file);
+        saved.Load();
+        using var restored = new TradingTabViewModel();
+        restored.SetSettings(saved.GetSections<TabState>().Single());
+        Assert.Equal(20, ((DomPanelViewModel)restored.Panels.First()).Multiplicator.Multiplicator);
         layout.Close(tab);
     }
 

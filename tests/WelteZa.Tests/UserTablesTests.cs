@@ -43,7 +43,7 @@ public class UserTablesTests
         var key = SimExchange.Key(ExchangeType.SpotSmartX, "ETHUSDT");
         var (layout, _) = Start();
         var timeAndSales = (TimeAndSalesTabViewModel)layout.OpenTab(TimeAndSalesTabViewModel.TabType);
-        timeAndSales.TimeAndSalesTable.SetInstrumentKey(key);
+        timeAndSales.SelectInstrumentCommand.SelectInstrument(key);
         timeAndSales.TimeAndSalesTable.IsAggTrade = true;
         ((UserBalancesTabViewModel)layout.OpenTab(UserBalancesTabViewModel.TabType)).UserBalancesTable.IsShowOnlyPositive = true;
         ((UserDealsTabViewModel)layout.OpenTab(UserDealsTabViewModel.TabType)).UserDealsTable.DataGridSettings = "deals-columns";

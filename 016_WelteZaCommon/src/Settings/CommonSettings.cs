@@ -209,7 +209,9 @@ namespace WelteZa.Common.Settings
         }
 
         /// <summary>
-        /// The section as the type; a section of another class is copied into a new, detached one.
+        /// The section as the type. A section of another class in a tree becomes the type in its
+        /// place, with its values and child sections, so what is set on it is saved with the tree;
+        /// a detached one is copied into a new, detached one.
         /// </summary>
         public T Convert<T>() where T : CommonSettings, new()
         {
@@ -217,6 +219,14 @@ namespace WelteZa.Common.Settings
             {
                 if (this is T settings)
                     return settings;
+
+                if (parent != null)
+                {
+                    var converted = (T)ConvertTo(typeof(T));
+                    parent.sections[parent.sections.FindIndex(x => ReferenceEquals(x, this))] = converted;
+                    parent = null;
+                    return converted;
+                }
 
                 var copy = new T();
                 copy.ReadFrom(WriteTo());

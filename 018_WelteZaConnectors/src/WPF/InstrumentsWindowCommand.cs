@@ -7,7 +7,8 @@ namespace WelteZa.Connectors.Manager.WPF
 {
 	/// <summary>
 	/// Opens the instrument picker. On OK the handler gets the chosen instrument and a new view
-	/// model of each chosen item; an item that is not editable keeps its selection.
+	/// model of each chosen item, already given the instrument; an item that is not editable keeps
+	/// its selection.
 	/// </summary>
 	public class InstrumentsWindowCommand : ICommand
 	{
@@ -55,7 +56,14 @@ namespace WelteZa.Connectors.Manager.WPF
 		{
 			var window = new InstrumentsWindow(ConnectorsManager.Connectors.SelectMany(x => x.Securities).Select(x => x.Key).ToList(), items);
 			if(window.ShowDialog() == true && window.SelectedKey != null)
-				handler?.Invoke(window.SelectedKey, items.Where(x => x.IsSelected).Select(x => x.Create()).ToList());
+				SelectInstrument(window.SelectedKey);
+		}
+
+		public void SelectInstrument(IInstrumentKey instrumentKey)
+		{
+			var models = items.Where(x => x.IsSelected).Select(x => x.Create()).ToList();
+			models.ForEach(x => x.SetInstrumentKey(instrumentKey));
+			handler?.Invoke(instrumentKey, models);
 		}
 
 		private InstrumentsWindowCommand Add<T>(string header, bool isSelected, bool isEditable) where T : InstrumentViewModel, new()
