@@ -29,7 +29,9 @@ namespace WelteZa.Common.Settings
         private readonly Dictionary<string, object?> cache = new Dictionary<string, object?>();
         private readonly HashSet<string> changedFields = new HashSet<string>();
         private List<CommonSettings> sections = new List<CommonSettings>();
+        private List<CommonSettings> savedSections = new List<CommonSettings>();
         private JsonObject values = new JsonObject();
+        private JsonObject savedValues = new JsonObject();
         private bool sectionsChanged;
         private CommonSettings? parent;
         private IFileService? fileService;
@@ -123,7 +125,7 @@ namespace WelteZa.Common.Settings
                 if ((force || changedSections.Count > 0) && root.fileService != null)
                     root.fileService.Write(root.WriteTo().ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
 
-                root.ResetChanges();
+                root.AcceptChanges();
             }
 
             foreach (var section in changedSections)
@@ -136,15 +138,20 @@ namespace WelteZa.Common.Settings
         public IDisposable AddChangedHandler(Action<CommonSettings> handler) => changed.Attach(handler);
 
         /// <summary>
-        /// Forgets the changes of the section and its children, so the next Save sees none.
+        /// Puts back, in the same objects, the values and sections that the section and its
+        /// children had when last loaded or saved, so the next Save sees no changes.
         /// </summary>
         public void ResetChanges()
         {
             lock (SyncRoot)
             {
+                values = (JsonObject)savedValues.DeepClone();
+                cache.Clear();
                 changedFields.Clear();
+                sections.ForEach(x => x.parent = null);
+                sections = new List<CommonSettings>(savedSections);
+                sections.ForEach(x => x.parent = this);
                 sectionsChanged = false;
-                IsNew = false;
                 sections.ForEach(x => x.ResetChanges());
             }
         }
@@ -175,7 +182,12 @@ namespace WelteZa.Common.Settings
                 {
                     var section = sections[i];
                     if (section.GetType() == typeof(CommonSettings) && SectionTypes.TryGetValue(section.SectionType, out var type))
+                    {
                         sections[i] = section.ConvertTo(type);
+                        var saved = savedSections.FindIndex(x => ReferenceEquals(x, section));
+                        if (saved >= 0)
+                            savedSections[saved] = sections[i];
+                    }
                 }
 
                 return sections.OfType<T>().ToArray();
@@ -299,6 +311,19 @@ namespace WelteZa.Common.Settings
             }
         }
 
+        /// <summary>
+        /// Keeps the values and sections as they are now for ResetChanges, and clears the flags.
+        /// </summary>
+        private void AcceptChanges()
+        {
+            savedValues = (JsonObject)values.DeepClone();
+            savedSections = new List<CommonSettings>(sections);
+            changedFields.Clear();
+            sectionsChanged = false;
+            IsNew = false;
+            sections.ForEach(x => x.AcceptChanges());
+        }
+
         private bool CollectChanged(List<CommonSettings> changedSections)
         {
             var isChanged = changedFields.Count > 0 || sectionsChanged;
@@ -318,6 +343,8 @@ namespace WelteZa.Common.Settings
         {
             var result = (CommonSettings)Activator.CreateInstance(type)!;
             result.values = values;
+            result.savedValues = savedValues;
+            result.savedSections = savedSections;
             result.cache.Clear();
             result.changedFields.Clear();
             result.sections = sections;
@@ -356,9 +383,7 @@ namespace WelteZa.Common.Settings
                 }
             }
 
-            changedFields.Clear();
-            sectionsChanged = false;
-            IsNew = false;
+            AcceptChanges();
         }
 
         private JsonObject WriteTo()
