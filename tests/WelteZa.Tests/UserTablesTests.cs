@@ -103,11 +103,10 @@ public class UserTablesTests
     }
 
     [Fact]
-    public void TimeAndSalesKeepsTheNewestAndMergesSamePriceAndSideOnlyWhenAggregating()
+    public void TimeAndSalesPutsTheNewestFirstAndMergesSamePriceAndSideOnlyWhenAggregating()
     {
         var exchange = SimExchange.Connector;
         var key = SimExchange.Key(ExchangeType.SpotSmartX, "BTCUSDT");
-        TimeAndSalesTableViewModel.SetSettings(new TimeAndSalesSettings { MaxCount = 3 });
         using var table = new TimeAndSalesTableViewModel();
         table.SetInstrumentKey(key);
         ITick last = null!;
@@ -115,7 +114,7 @@ public class UserTablesTests
 
         foreach (var price in new[] { 30000m, 30000m, 30010m, 30020m })
             exchange.SetPrice(key, price);
-        Assert.Equal(new[] { 30020m, 30010m, 30000m }, table.Items.Select(x => x.Price));
+        Assert.Equal(new[] { 30020m, 30010m, 30000m, 30000m }, table.Items.Select(x => x.Price));
 
         table.IsAggTrade = true;
         for (var i = 0; i < 6; i++)
@@ -125,10 +124,7 @@ public class UserTablesTests
             var merged = last.BuySell == top.Side;
             Assert.Equal(merged ? top.Quantity + last.Quantity : last.Quantity, table.Items[0].Quantity);
             Assert.Same(merged ? second : top, table.Items[1]);
-            Assert.Equal(3, table.Items.Count);
         }
-
-        TimeAndSalesTableViewModel.SetSettings(new TimeAndSalesSettings());
     }
 
     [Fact]

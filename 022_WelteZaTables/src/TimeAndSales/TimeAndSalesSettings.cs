@@ -5,14 +5,12 @@ using WelteZa.Common.Settings;
 namespace WelteZa.Tables.TimeAndSales
 {
     /// <summary>
-    /// Settings shared by every time and sales table: how many trades a table keeps.
+    /// Settings shared by every time and sales table.
     /// </summary>
     [Obfuscation(ApplyToMembers = true)]
     public class TimeAndSalesSettings : CommonSettings
     {
         private const string SectionTypeName = nameof(TimeAndSalesSettings);
-
-        private static readonly FieldSettingsInteger FieldMaxCount = FieldSettingsBuilder.CreateInteger("maxCount", 1000);
 
         static TimeAndSalesSettings()
         {
@@ -22,12 +20,6 @@ namespace WelteZa.Tables.TimeAndSales
         public TimeAndSalesSettings()
         {
             SectionType = SectionTypeName;
-        }
-
-        public int MaxCount
-        {
-            get => GetValue(FieldMaxCount);
-            set => SetValue(FieldMaxCount, value);
         }
     }
 }

@@ -5,8 +5,8 @@ using WelteZa.UI.Kit;
 namespace WelteZa.Tables.TimeAndSales
 {
     /// <summary>
-    /// The trades of one instrument, the newest first, at most the settings' MaxCount. With
-    /// IsAggTrade a trade at the same price and side as the newest is merged into it.
+    /// The trades of one instrument, the newest first. With IsAggTrade a trade at the same price
+    /// and side as the newest is merged into it.
     /// </summary>
     public class TimeAndSalesTableViewModel : InstrumentViewModel
     {
@@ -56,10 +56,6 @@ namespace WelteZa.Tables.TimeAndSales
             }
 
             Items.Insert(0, item);
-            while (Items.Count > Math.Max(1, settings.MaxCount))
-            {
-                Items.RemoveAt(Items.Count - 1);
-            }
         }
     }
 
