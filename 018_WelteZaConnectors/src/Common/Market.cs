@@ -100,7 +100,6 @@ namespace WelteZa.Connectors.Common
 
 	public interface IOrderBook
 	{
-		IInstrumentKey Key { get; }
 		OrderBookSideLevels Asks { get; }
 		OrderBookSideLevels Bids { get; }
 		decimal TotalAsks { get; }
@@ -148,7 +147,6 @@ namespace WelteZa.Connectors.Common
 
 	public interface ITick
 	{
-		IInstrumentKey Key { get; }
 		long EventTime { get; }
 		decimal Price { get; }
 		decimal Quantity { get; }
@@ -159,7 +157,6 @@ namespace WelteZa.Connectors.Common
 
 	public interface IMarkPrice
 	{
-		IInstrumentKey Key { get; }
 		decimal Price { get; }
 	}
 

@@ -69,7 +69,6 @@ namespace WelteZa.Connectors.Common
 	{
 		IInstrumentKey Key { get; }
 		decimal LongLeverage { get; }
-		decimal ShortLeverage { get; }
 	}
 
 	public sealed record UserLeverage(IInstrumentKey Key, decimal LongLeverage, decimal ShortLeverage) : IUserLeverage;
@@ -158,7 +157,6 @@ namespace WelteZa.Connectors.Common
 		decimal Price { get; }
 		decimal TriggerPrice { get; }
 		decimal Quantity { get; }
-		OrderBookSide BookSide { get; }
 		string? ClientOrderId { get; }
 	}
 

@@ -5,13 +5,7 @@ namespace WelteZa.Connectors.Manager
 {
 	public interface IMarketConsumer
 	{
-		IDisposable SubscribeOrderBook(Action<IOrderBook> handler);
-		IDisposable SubscribeAggTrades(Action<ITick> handler);
-		IDisposable SubscribeMarkPrice(Action<IMarkPrice> handler);
-		IDisposable SubscribeUserLeverage(Action<IUserLeverage> handler);
 		IDisposable SubscribeAllUserBalances(Action<IUserBalance> handler);
-		IDisposable SubscribeAllUserPositions(Action<IUserPosition> handler);
-		IDisposable SubscribeAllMessages(Action<CommonServiceMessage> handler);
 	}
 
 	/// <summary>
