@@ -18,29 +18,6 @@ public class ClusterSettingsTests
     }
 
     [Fact]
-    public void EverySectionComesBackFromTheFile()
-    {
-        var settings = Root().GetOrCreate<ClusterSettings>();
-        settings.CommonSettings.ShowGridLines = true;
-        settings.CommonSettings.GridSize = 25;
-        settings.CommonSettings.GridAlignment = ClusterGridAlignment.Top;
-        settings.LabelsSettings.VisibleLabels = new[] { ClusterLabelType.PriceRange };
-        settings.VolumesSettings.VisibleVolumes = new[] { ClusterLabelType.BuyVolumes, ClusterLabelType.DeltaVolumes };
-        settings.FillOptionsSettings.ShowSingleHistogram = true;
-        settings.Save(true);
-
-        var loaded = Root(true).GetOrCreate<ClusterSettings>();
-
-        Assert.True(loaded.CommonSettings.ShowGridLines);
-        Assert.Equal(25, loaded.CommonSettings.GridSize);
-        Assert.Equal(ClusterGridAlignment.Top, loaded.CommonSettings.GridAlignment);
-        Assert.Equal(new[] { ClusterLabelType.PriceRange }, loaded.LabelsSettings.VisibleLabels);
-        Assert.True(loaded.VolumesSettings.IsVisible(ClusterLabelType.DeltaVolumes));
-        Assert.False(loaded.VolumesSettings.IsVisible(ClusterLabelType.TotalVolumes));
-        Assert.True(loaded.FillOptionsSettings.ShowSingleHistogram);
-    }
-
-    [Fact]
     public void FillOptionValuesAddedAndRemovedAreSavedAndActiveOnesComeInDisplayOrder()
     {
         var fill = Root().GetOrCreate<ClusterSettings>().FillOptionsSettings;

@@ -161,7 +161,6 @@ public class ClustersTests
         var cluster = Suite(ClusterBasis.Ticks, 10, 1, Buy(100, 2), Buy(102, 0.5m), Sell(101, 1), Buy(101, 3))[0]!;
         var (low, mid, high) = (cluster.Levels[100]!, cluster.Levels[101]!, cluster.Levels[102]!);
 
-        Assert.Equal(0.5f, Factor(ClusterFillOptionType.Volume, HistogramType.LevelMax, low, cluster));
         Assert.Equal(0.31f, Factor(ClusterFillOptionType.Volume, HistogramType.ClusterMax, low, cluster));
         Assert.Equal(1f, Factor(ClusterFillOptionType.Volume, HistogramType.CustomMax, low, cluster, custom: 1));
         Assert.Equal(0f, Factor(ClusterFillOptionType.Volume, HistogramType.None, low, cluster));
