@@ -198,8 +198,11 @@ namespace WelteZa.Connectors.TradingBots
 
             token?.Dispose();
             // There is no state subscription when the instrument has no connector. In that case
-            // State keeps its default.
-            token = settings.InstrumentKey.GetConnector()?.SubscribeState(ConnectorStateChanged);
+            // State keeps its default; otherwise the row starts with the connector's current state.
+            var connector = settings.InstrumentKey.GetConnector();
+            token = connector?.SubscribeState(ConnectorStateChanged);
+            if (connector != null)
+                ConnectorStateChanged(connector);
             InvalidateCommands();
             OnPropertyChanged(string.Empty);
         }

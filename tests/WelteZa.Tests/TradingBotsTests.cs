@@ -1,3 +1,4 @@
+using WelteZa.Common.Services;
 using WelteZa.Connectors.Common;
 using WelteZa.Connectors.TradingBots;
 
@@ -175,6 +176,23 @@ public class TradingBotsTests
         Assert.False(File.Exists(copied.FileName));
         Assert.DoesNotContain(TradingBotsManager.GetItems(), x => x == bot);
         table.Dispose();
+    }
+
+    [Fact]
+    public void TableRowStartsWithTheStateOfTheAlreadyConnectedConnector()
+    {
+        var bot = NewBot();
+        TradingBotsManager.Save(bot);
+        var table = new TradingBotsTableViewModel();
+        try
+        {
+            Assert.Equal(CommonServiceState.Connected, Assert.Single(table.Items, x => x.Settings == bot).State);
+        }
+        finally
+        {
+            table.Dispose();
+            TradingBotsManager.Remove(bot);
+        }
     }
 
     /// <summary>
