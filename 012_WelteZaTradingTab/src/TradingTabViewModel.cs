@@ -1,8 +1,10 @@
 using System.Collections.Specialized;
+using System.Windows.Input;
 using WelteZa.Components.PnlWidget;
 using WelteZa.Connectors.Common;
 using WelteZa.Connectors.Manager.WPF;
 using WelteZa.Core;
+using WelteZa.UI.Kit;
 
 namespace WelteZa.TradingTab;
 
@@ -15,6 +17,7 @@ public class TradingTabViewModel : DockingDocument
     private readonly PanelViewModelsCollection panels;
     private TradingTabState tabState = new();
     private IInstrumentKey? instrumentKey;
+    private PnlMode pnlMode;
 
     public TradingTabViewModel()
     {
@@ -24,6 +27,7 @@ public class TradingTabViewModel : DockingDocument
         AttachDispose(PnlWidget = new PnlWigdetViewModel());
         PnlWidget.LotWidget.SubscribeSelectedLot(panels.Updater.LotHandler);
         StateViewModel = PnlWidget.StateViewModel;
+        PnlModeCommand = new DelegateCommand(SwitchPnlMode);
     }
 
     public IInstrumentKey? InstrumentKey => instrumentKey;
@@ -33,6 +37,17 @@ public class TradingTabViewModel : DockingDocument
     public IReadOnlyCollection<PanelViewModel> Panels => panels;
 
     public PnlWigdetViewModel PnlWidget { get; }
+
+    /// <summary>
+    /// Which percentage the PnL widget shows; PnlModeCommand switches between Net and ROE.
+    /// </summary>
+    public PnlMode PnlMode
+    {
+        get => pnlMode;
+        private set => SetProperty(ref pnlMode, value);
+    }
+
+    public ICommand PnlModeCommand { get; }
 
     public void SetInstrumentKey(IInstrumentKey instrumentKey)
     {
@@ -78,6 +93,12 @@ public class TradingTabViewModel : DockingDocument
             panels.InitializePanels();
             panels.CheckFakePanel(tabState);
         }
+    }
+
+    private void SwitchPnlMode()
+    {
+        PnlMode = PnlMode == PnlMode.Net ? PnlMode.ROE : PnlMode.Net;
+        PnlWidget.SetPnlMode(PnlMode);
     }
 
     private void PanelsChanged(object? sender, NotifyCollectionChangedEventArgs e)

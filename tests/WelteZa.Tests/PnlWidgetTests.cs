@@ -3,6 +3,7 @@ using WelteZa.Common.Settings;
 using WelteZa.Components.PnlWidget;
 using WelteZa.Connectors.Common;
 using WelteZa.Connectors.Manager;
+using WelteZa.TradingTab;
 
 namespace WelteZa.Tests;
 
@@ -165,8 +166,10 @@ public class PnlWidgetTests
         var exchange = SimExchange.Connector;
         var key = SimExchange.Key(ExchangeType.FuturesSmartX, "BTCUSDT");
         exchange.SetPrice(key, 30000);
-        using var pnl = new PnlWigdetViewModel();
-        pnl.SetInstrumentKey(key);
+        // The widget as the trading tab holds it; the tab's command switches the mode.
+        using var tab = new TradingTabViewModel();
+        var pnl = tab.PnlWidget;
+        tab.SetInstrumentKey(key);
         Assert.Equal("0.000", pnl.PnlAbsoluteText);
 
         new ExchangeOrder(key, OrderSide.Buy) { Type = OrderType.Market, Quantity = 0.1m }.OrderInit();
@@ -176,7 +179,7 @@ public class PnlWidgetTests
             exchange.SetPrice(key, 30300.1m);
             Assert.Equal("+30.000", pnl.PnlAbsoluteText);
             Assert.Equal("+1.00%", pnl.PnlPercentageText);
-            pnl.SetPnlMode(PnlMode.ROE);
+            tab.PnlModeCommand.Execute(null);
             Assert.Equal("+10.00%", pnl.PnlPercentageText);
             Assert.True(pnl.IsPnlPositive);
 
