@@ -182,12 +182,7 @@ namespace WelteZa.Common.Settings
                 {
                     var section = sections[i];
                     if (section.GetType() == typeof(CommonSettings) && SectionTypes.TryGetValue(section.SectionType, out var type))
-                    {
-                        sections[i] = section.ConvertTo(type);
-                        var saved = savedSections.FindIndex(x => ReferenceEquals(x, section));
-                        if (saved >= 0)
-                            savedSections[saved] = sections[i];
-                    }
+                        ReplaceSection(section, section.ConvertTo(type));
                 }
 
                 return sections.OfType<T>().ToArray();
@@ -235,7 +230,7 @@ namespace WelteZa.Common.Settings
                 if (parent != null)
                 {
                     var converted = (T)ConvertTo(typeof(T));
-                    parent.sections[parent.sections.FindIndex(x => ReferenceEquals(x, this))] = converted;
+                    converted.parent!.ReplaceSection(this, converted);
                     parent = null;
                     return converted;
                 }
@@ -319,6 +314,17 @@ namespace WelteZa.Common.Settings
             {
                 return changedFields.Contains(field.Name);
             }
+        }
+
+        /// <summary>
+        /// Puts the converted section in the place of the section, also among the saved sections.
+        /// </summary>
+        private void ReplaceSection(CommonSettings section, CommonSettings converted)
+        {
+            sections[sections.FindIndex(x => ReferenceEquals(x, section))] = converted;
+            var saved = savedSections.FindIndex(x => ReferenceEquals(x, section));
+            if (saved >= 0)
+                savedSections[saved] = converted;
         }
 
         /// <summary>
