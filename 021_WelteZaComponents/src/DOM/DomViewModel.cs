@@ -3,6 +3,8 @@ using WelteZa.Common.Settings;
 using WelteZa.Connectors.Common;
 using WelteZa.Connectors.Manager.WPF;
 using WelteZa.Core;
+using WelteZa.UI.Kit;
+using WelteZa.UI.Kit.HotKeys;
 
 namespace WelteZa.Components.DOM;
 
@@ -17,6 +19,8 @@ public class DomViewModel : InstrumentViewModel, IHasSettings
     private readonly TrackRange trackRange = new(LevelsCount);
     private IReadOnlyList<DomLevel> levels = Array.Empty<DomLevel>();
     private IOrderBook? orderBook;
+    private IOrderBook? aggregated;
+    private bool isScrolled;
     private int multiplicator = 1;
     private decimal tradingQuantity;
     private double fontSize = 12;
@@ -94,26 +98,163 @@ public class DomViewModel : InstrumentViewModel, IHasSettings
         set => SetProperty(ref mouseWheelCount, value);
     }
 
+    /// <summary>
+    /// Picks the lot row of the given index; the tab sets it.
+    /// </summary>
+    public Action<int>? SelectLot { get; set; }
+
+    /// <summary>
+    /// Picks the entry of the given index in the panel's multiplicator list; the panel sets it.
+    /// </summary>
+    public Action<int>? SelectMultiplicator { get; set; }
+
     public ITrackRange GetTrackRange() => trackRange;
 
     public void SetSettings(CommonSettings section) => Settings.SetSettings(section.GetOrCreate<DomSettings>());
 
-    protected override IDisposable Subscribe() => Consumer.SubscribeOrderBook(book => Dispatch(() => Update(book)));
+    /// <summary>
+    /// Carries out the action bound to a key or mouse press; price is the pressed row's. Where buy
+    /// and sell share a binding the row's side tells them apart: a limit press sells above the mid
+    /// price and buys below it, a market press follows the market side of the hot keys.
+    /// </summary>
+    public bool Track(TrackMouseKeyboardArgs args, decimal? price)
+    {
+        var action = args.ToHotKeyActionType();
+        if (price is { } rowPrice)
+        {
+            var isAsk = IsAsk(rowPrice);
+            if (action is HotKeyAction.LimitBuyOrder or HotKeyAction.LimitSellOrder)
+                action = isAsk ? HotKeyAction.LimitSellOrder : HotKeyAction.LimitBuyOrder;
+            else if (action is HotKeyAction.MarketBuyOrder or HotKeyAction.MarketSellOrder && HotKeysService.Instance.IsMarketBuyAsk is { } isMarketBuyAsk)
+                action = isAsk == isMarketBuyAsk ? HotKeyAction.MarketBuyOrder : HotKeyAction.MarketSellOrder;
+        }
 
+        Execute(action, price ?? 0);
+        return action != HotKeyAction.None;
+    }
+
+    /// <summary>
+    /// Carries out a hot key action for the instrument with the trading quantity; price is the
+    /// row's price where the action needs one. The exchange's refusals reach the user as messages.
+    /// </summary>
+    public void Execute(HotKeyAction action, decimal price)
+    {
+        var key = InstrumentKey;
+        var side = action is HotKeyAction.LimitBuyOrder or HotKeyAction.LimitBuyBestBid or HotKeyAction.MarketBuyOrder
+            or HotKeyAction.StopMarketBuy or HotKeyAction.StopLimitBuy ? OrderSide.Buy : OrderSide.Sell;
+        switch (action)
+        {
+            case HotKeyAction.LimitBuyOrder or HotKeyAction.LimitSellOrder:
+                key.OrderCreateLimit(side, price, tradingQuantity, null).OrderInit();
+                break;
+            case HotKeyAction.LimitBuyBestBid:
+                key.OrderCreateLimit(side, key.GetBookTicker().BestBidPrice, tradingQuantity, null).OrderInit();
+                break;
+            case HotKeyAction.LimitSellBestAsk:
+                key.OrderCreateLimit(side, key.GetBookTicker().BestAskPrice, tradingQuantity, null).OrderInit();
+                break;
+            case HotKeyAction.MarketBuyOrder or HotKeyAction.MarketSellOrder:
+                PlaceOrder(side, OrderType.Market, 0, 0, tradingQuantity);
+                break;
+            case HotKeyAction.StopMarketBuy or HotKeyAction.StopMarketSell:
+                PlaceOrder(side, OrderType.StopMarket, 0, price, tradingQuantity);
+                break;
+            case HotKeyAction.StopLimitBuy or HotKeyAction.StopLimitSell:
+                var offset = Settings.StopLimitOffset * key.GetSecurity().Price.Increment;
+                PlaceOrder(side, OrderType.StopLimit, side == OrderSide.Buy ? price + offset : price - offset, price, tradingQuantity);
+                break;
+            case HotKeyAction.CancelAllOrders:
+                ActiveOrders().OrdersClose();
+                break;
+            case HotKeyAction.CancelSelectedOrder:
+                ActiveOrders().Where(x => RowPrice(x) == price).OrdersClose();
+                break;
+            case HotKeyAction.CancelPositionOnMarket:
+                key.GetUserPosition().ClosePosition();
+                break;
+            case HotKeyAction.SLorTPOrder or HotKeyAction.ReversePosition:
+                var amount = key.GetUserPosition().Amount;
+                var closing = amount > 0 ? OrderSide.Sell : OrderSide.Buy;
+                if (action == HotKeyAction.ReversePosition)
+                    PlaceOrder(closing, OrderType.Market, 0, 0, 2 * Math.Abs(amount));
+                else
+                    PlaceOrder(closing, (closing == OrderSide.Sell) != IsAsk(price) ? OrderType.StopLoss : OrderType.TakeProfit, 0, price, Math.Abs(amount));
+                break;
+            case HotKeyAction.ScrollToSpread:
+                isScrolled = false;
+                if (aggregated != null)
+                    trackRange.SetValue(aggregated.MidPrice);
+                ShowLevels();
+                break;
+            case >= HotKeyAction.SelectMultiplicator1 and <= HotKeyAction.SelectMultiplicator5:
+                SelectMultiplicator?.Invoke(action - HotKeyAction.SelectMultiplicator1);
+                break;
+            case >= HotKeyAction.SelectLot1 and <= HotKeyAction.SelectLot5:
+                SelectLot?.Invoke(action - HotKeyAction.SelectLot1);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Scrolls the ladder by the wheel step for each notch, up for a positive count.
+    /// </summary>
+    public void Scroll(int notches)
+    {
+        isScrolled = true;
+        trackRange.SetValue(trackRange.MidValue + notches * mouseWheelCount * trackRange.Step);
+        ShowLevels();
+    }
+
+    protected override IDisposable Subscribe() => new DisposableToken()
+        .Attach(Consumer.SubscribeOrderBook(book => Dispatch(() => Update(book))))
+        .Attach(InstrumentKey.GetConnector()?.GetUserOrders(InstrumentKey).Changed(_ => Dispatch(ShowLevels)));
+
+    private void PlaceOrder(OrderSide side, OrderType type, decimal price, decimal triggerPrice, decimal quantity)
+        => new ExchangeOrder(InstrumentKey, side) { Type = type, Price = price, TriggerPrice = triggerPrice, Quantity = quantity }.OrderInit();
+
+    private bool IsAsk(decimal price) => price > (orderBook?.MidPrice ?? 0);
+
+    private IEnumerable<IUserOrder> ActiveOrders() => InstrumentKey.GetUserOrders().Orders.Where(x => x.IsOrderActive());
+
+    /// <summary>
+    /// The row that shows an order: its trigger price while it has one, else its price, rounded
+    /// into a level as the book's sides are (sells up, buys down).
+    /// </summary>
+    private decimal RowPrice(IUserOrder order)
+    {
+        var price = order.TriggerPrice != 0 ? order.TriggerPrice : order.Price;
+        var step = trackRange.Step;
+        return step == 0 ? price : (order.Side == OrderSide.Sell ? Math.Ceiling(price / step) : Math.Floor(price / step)) * step;
+    }
+
+    /// <summary>
+    /// With auto-center off the ladder follows the mid price only when it leaves the ladder, and
+    /// not at all once scrolled, until ScrollToSpread.
+    /// </summary>
     private void Update(IOrderBook book)
     {
         orderBook = book;
-        var aggregated = book.Aggregate(multiplicator);
+        aggregated = book.Aggregate(multiplicator);
         var mid = aggregated.MidPrice;
 
         trackRange.SetRange(aggregated.PriceRange);
-        if (useAutoCenter || !trackRange.IsCalculated || mid > trackRange.TopValue || mid < trackRange.BottomValue)
+        if (useAutoCenter || !trackRange.IsCalculated || !isScrolled && (mid > trackRange.TopValue || mid < trackRange.BottomValue))
             trackRange.SetValue(mid);
 
+        ShowLevels();
+    }
+
+    private void ShowLevels()
+    {
+        if (aggregated is not { } book)
+            return;
+
+        var orders = ActiveOrders().GroupBy(RowPrice).ToDictionary(x => x.Key, x => x.Sum(o => o.Quantity - o.ExecutedQuantity));
         Levels = trackRange.Select(price => new DomLevel(
             price,
-            aggregated.Asks.TryGetValue(price, out var ask) ? ask.Volume : 0,
-            aggregated.Bids.TryGetValue(price, out var bid) ? bid.Volume : 0))
+            book.Asks.TryGetValue(price, out var ask) ? ask.Volume : 0,
+            book.Bids.TryGetValue(price, out var bid) ? bid.Volume : 0,
+            orders.GetValueOrDefault(price)))
             .Where(x => mode == DomMode.Full || x.AskVolume + x.BidVolume > 0)
             .ToList();
     }
