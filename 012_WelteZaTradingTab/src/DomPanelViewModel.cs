@@ -79,6 +79,8 @@ internal class DomPanelViewModel : PanelViewModel, IHasTradingQuantity
 
         // Registered on every SetViewModel call, so calling it twice sends each change twice.
         domControlBoxViewModel.Multiplicator.OnChanged(MultiplicatorHandler);
+
+        domViewModel.SelectMultiplicator = index => Multiplicator.Multiplicator = Multiplicator.Multiplicators[index];
     }
 
     /// <summary>

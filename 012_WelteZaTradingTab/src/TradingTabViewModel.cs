@@ -83,7 +83,11 @@ public class TradingTabViewModel : DockingDocument
     private void PanelsChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
         foreach (var panel in e.NewItems?.OfType<PanelViewModel>() ?? [])
+        {
             panel.Closed += PanelClosed;
+            if (panel is DomPanelViewModel dom)
+                dom.Dom.SelectLot = PnlWidget.LotWidget.SetByIndex;
+        }
     }
 
     private void PanelClosed(object? sender, EventArgs e)
