@@ -254,9 +254,14 @@ namespace WelteZa.Components.PnlWidget
                 lotWidgetSettings.Save(true);
             }
 
-            // Rows are added on the dispatcher because OrderVolumeRows is bound to the UI.
+            // Rows are added on the dispatcher because OrderVolumeRows is bound to the UI; the first
+            // minimum lot comes from the connector's thread, so a build posted from there checks
+            // again.
             Dispatch(() =>
             {
+                if (IsInitialized)
+                    return;
+
                 int i = 0;
                 foreach (var itemSettings in lotWidgetSettings.Items)
                 {
