@@ -1,6 +1,9 @@
 // Stand-in for the exchange's servers (they can't be reached here): an in-process simulated
 // exchange. Prices walk on a seeded timer or are set with SetPrice; books, trades, mark price,
-// balances, positions and orders follow from them.
+// balances, positions and orders follow from them. Market data and the account's reports reach
+// the subscribers as a server's do: after the call that caused them, one at a time and in order;
+// the user's copy of an order changes as its reports arrive. The connection's state is the
+// client's own and changes at once.
 using WelteZa.Common;
 using WelteZa.Common.Services;
 using WelteZa.Connectors.Common;
@@ -25,6 +28,7 @@ namespace Exchange
 		private readonly DisposableAction<IUserBalance> balancesChanged = new DisposableAction<IUserBalance>();
 		private readonly DisposableAction<IUserPosition> positionsChanged = new DisposableAction<IUserPosition>();
 		private Timer? timer;
+		private Task reports = Task.CompletedTask;
 
 		public SimulatedExchange(ExchangeConfig config, IConnectorSettings settings, bool runTimer = true)
 		{
@@ -51,7 +55,7 @@ namespace Exchange
 					QuoteActive = item.Quote,
 					BalanceSource = isSpot ? SecurityBalanceMode.Both : item.Exchange == ExchangeType.CoinMSmartX ? SecurityBalanceMode.BaseActive : SecurityBalanceMode.QuoteActive
 				};
-				var market = new Market(security, isSpot ? 1 : config.Leverage);
+				var market = new Market(security, isSpot ? 1 : config.Leverage, this);
 				markets[key] = market;
 				foreach(var balance in config.Balances)
 					balances.TryAdd(new BalanceKey(Key, marketKey, balance.Key), new UserBalance(new BalanceKey(Key, marketKey, balance.Key)) { Free = balance.Value });
@@ -110,24 +114,16 @@ namespace Exchange
 		{
 			var market = Get(key);
 			lock(sync)
-			{
-				if(State == CommonServiceState.Connected)
-					handler(market.Book);
-				return market.Books.Attach(handler);
-			}
+				return Subscribe(market.Books.Attach, handler, State == CommonServiceState.Connected ? new[] { market.Book } : Array.Empty<IOrderBook>());
 		}
 
-		public IDisposable SubscribeAggTrades(IInstrumentKey key, Action<ITick> handler) => Get(key).Trades.Attach(handler);
+		public IDisposable SubscribeAggTrades(IInstrumentKey key, Action<ITick> handler) => Subscribe(Get(key).Trades.Attach, handler, Array.Empty<ITick>());
 
 		public IDisposable SubscribeMarkPrice(IInstrumentKey key, Action<IMarkPrice> handler)
 		{
 			var market = Get(key);
 			lock(sync)
-			{
-				if(State == CommonServiceState.Connected)
-					handler(new MarkPrice(key, market.Position.CurrentPrice));
-				return market.Marks.Attach(handler);
-			}
+				return Subscribe(market.Marks.Attach, handler, State == CommonServiceState.Connected ? new IMarkPrice[] { new MarkPrice(key, market.Position.CurrentPrice) } : Array.Empty<IMarkPrice>());
 		}
 
 		public IDisposable SubscribeUserLeverage(Action<IUserLeverage> handler) => SubscribePrivate(leverages, handler, markets.Values.Select(x => (IUserLeverage)new UserLeverage(x.Security.Key, x.Position.Leverage, x.Position.Leverage)));
@@ -165,10 +161,16 @@ namespace Exchange
 				Publish(market, price);
 				if(State != CommonServiceState.Connected)
 					return;
-				market.Trades.Invoke(new Tick(key, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), market.Price, market.Security.Quantity.Increment * random.Next(1, 100), side));
-				market.Books.Invoke(market.Book);
-				market.Marks.Invoke(new MarkPrice(key, market.Price));
-				market.Ticker.RaiseChanged();
+				var tick = new Tick(key, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), market.Price, market.Security.Quantity.Increment * random.Next(1, 100), side);
+				var book = market.Book;
+				var mark = new MarkPrice(key, market.Price);
+				Report(() =>
+				{
+					market.Trades.Invoke(tick);
+					market.Books.Invoke(book);
+					market.Marks.Invoke(mark);
+					market.Ticker.RaiseChanged();
+				});
 				Match(market);
 				if(market.Position.Amount != 0)
 					PositionChanged(market);
@@ -181,25 +183,25 @@ namespace Exchange
 			{
 				if(!markets.TryGetValue(request.Instrument, out var market))
 				{
-					Message(BadRequest, "Unknown instrument", request);
+					Refuse(BadRequest, "Unknown instrument", request);
 					return;
 				}
 				if(!IsPrivate || State != CommonServiceState.Connected)
 				{
-					Message(Unauthorized, "Unauthorized", request);
+					Refuse(Unauthorized, "Unauthorized", request);
 					return;
 				}
 				var security = market.Security;
 				if(request.Quantity < security.Quantity.Minimum || request.Quantity > security.Quantity.Maximum || request.Quantity % security.Quantity.Increment != 0)
 				{
-					Message(BadRequest, "Invalid quantity", request);
+					Refuse(BadRequest, "Invalid quantity", request);
 					return;
 				}
 				var isMarket = request.Type is OrderType.Market or OrderType.StopMarket or OrderType.TakeProfit or OrderType.StopLoss;
 				var price = isMarket ? (request.Side == OrderSide.Buy ? market.Ticker.BestAskPrice : market.Ticker.BestBidPrice) : request.Price;
 				if(!isMarket && (price <= 0 || price % security.Price.Increment != 0))
 				{
-					Message(BadRequest, "Invalid price", request);
+					Refuse(BadRequest, "Invalid price", request);
 					return;
 				}
 
@@ -207,12 +209,12 @@ namespace Exchange
 				var balance = Balance(market, asset);
 				if(balance.Free < amount)
 				{
-					Message(BadRequest, "Insufficient balance", request);
+					Refuse(BadRequest, "Insufficient balance", request);
 					return;
 				}
 				balance.Free -= amount;
 				balance.Locked += amount;
-				balancesChanged.Invoke(balance);
+				BalanceChanged(balance);
 
 				var order = new SimOrder(new OrderKey(request.Instrument, IdGenerator.GetNext()), request) { Status = OrderStatus.New, LockedAsset = asset, LockedAmount = amount };
 				market.Orders.Add(order);
@@ -220,7 +222,7 @@ namespace Exchange
 				if(request.Type == OrderType.Market)
 					Fill(market, order, price, false);
 				else
-					Match(market);
+					Match(market, order);
 			}
 		}
 
@@ -248,12 +250,37 @@ namespace Exchange
 		private IDisposable SubscribePrivate<T>(DisposableAction<T> action, Action<T> handler, IEnumerable<T> snapshot)
 		{
 			lock(sync)
+				return Subscribe(action.Attach, handler, IsPrivate ? snapshot : Enumerable.Empty<T>());
+		}
+
+		/// <summary>
+		/// Subscribes as a server does, in turn with the reports: the handler gets the current values
+		/// first and then the reports made after this call; nothing once it has unsubscribed.
+		/// </summary>
+		private IDisposable Subscribe<T>(Func<Action<T>, IDisposable> attach, Action<T> handler, IEnumerable<T> current)
+		{
+			lock(sync)
 			{
-				if(IsPrivate)
-					foreach(var item in snapshot.ToList())
-						handler(item);
-				return action.Attach(handler);
+				var values = current.ToList();
+				var first = new DisposableAction<T>();
+				var subscription = first.Attach(handler).ToToken(false);
+				Report(() =>
+				{
+					subscription.Attach(attach(handler));
+					values.ForEach(first.Invoke);
+				});
+				return subscription;
 			}
+		}
+
+		/// <summary>
+		/// Sends what the exchange tells its subscribers as its connection does: after the call that
+		/// caused it, one report at a time, in the order they were made.
+		/// </summary>
+		private void Report(Action report)
+		{
+			lock(sync)
+				reports = reports.ContinueWith(_ => report(), TaskScheduler.Default);
 		}
 
 		private void SetState(CommonServiceState state)
@@ -264,6 +291,8 @@ namespace Exchange
 		}
 
 		private void Message(long code, string text, object data) => messages.Invoke(new CommonServiceMessage { Code = code, Message = text, DataObject = data });
+
+		private void Refuse(long code, string text, IExchangeOrder request) => Report(() => Message(code, text, request));
 
 		/// <summary>
 		/// The book: best bid at the price, best ask one step above, volumes drawn at random.
@@ -283,15 +312,17 @@ namespace Exchange
 
 		/// <summary>
 		/// Triggers the stop orders that the price has reached, then fills the limit orders that it
-		/// has crossed, at their limit price as maker.
+		/// has crossed: a resting one at its limit price as maker; one that crosses the spread as it
+		/// enters the book (just placed or triggered) at the book's price as taker, as a market order.
 		/// </summary>
-		private void Match(Market market)
+		private void Match(Market market, SimOrder? placed = null)
 		{
 			var ask = market.Ticker.BestAskPrice;
 			var bid = market.Ticker.BestBidPrice;
 			foreach(var order in market.Orders.Active().ToList())
 			{
 				var buy = order.Side == OrderSide.Buy;
+				var entering = order == placed;
 				if(order.Type != OrderType.Limit && !order.IsTriggered)
 				{
 					var reached = order.Type == OrderType.TakeProfit
@@ -305,18 +336,21 @@ namespace Exchange
 						Fill(market, order, buy ? ask : bid, false);
 						continue;
 					}
+					entering = true;
 					OrderChanged(market, order);
 				}
 				if(buy ? ask <= order.Price : bid >= order.Price)
-					Fill(market, order, order.Price, true);
+					Fill(market, order, entering ? (buy ? ask : bid) : order.Price, !entering);
 			}
 		}
 
 		private void Fill(Market market, SimOrder order, decimal price, bool isMaker)
 		{
+			if(!order.IsOrderActive())
+				return;
 			var security = market.Security;
 			var quantity = order.Quantity - order.ExecutedQuantity;
-			var value = security.Key.MarketKey.Exchange == ExchangeType.CoinMSmartX ? quantity * security.ContractSize / price : quantity * price;
+			var value = Value(security, quantity, price);
 			var commission = value * (isMaker ? security.MakerCommissionRate : security.TakerCommissionRate);
 			Unlock(market, order);
 
@@ -327,16 +361,20 @@ namespace Exchange
 				var sign = order.Side == OrderSide.Buy ? 1 : -1;
 				baseBalance.Free += sign * quantity;
 				settlement.Free -= sign * value + commission;
-				balancesChanged.Invoke(baseBalance);
+				BalanceChanged(baseBalance);
 			}
 			else
 			{
+				// The position's margin stays locked until the position is reduced or closed.
+				var margin = Margin(market);
 				var realized = UpdatePosition(market.Position, order.Side == OrderSide.Buy ? quantity : -quantity, price);
+				var locked = Margin(market) - margin;
 				order.Pnl += realized;
-				settlement.Free += realized - commission;
+				settlement.Free += realized - commission - locked;
+				settlement.Locked += locked;
 				PositionChanged(market);
 			}
-			balancesChanged.Invoke(settlement);
+			BalanceChanged(settlement);
 
 			order.ExecutedPrice = price;
 			order.ExecutedQuantity += quantity;
@@ -347,14 +385,23 @@ namespace Exchange
 
 		/// <summary>
 		/// Adds a signed fill to the position and returns the PnL realized by the part that closes.
+		/// The entry is the average price, for coin-margined contracts the average over 1/price that
+		/// their PnL counts in.
 		/// </summary>
 		private static decimal UpdatePosition(UserPosition position, decimal signed, decimal price)
 		{
 			decimal realized = 0;
 			var amount = position.Amount;
-			if(amount == 0 || Math.Sign(amount) == Math.Sign(signed))
+			if(amount == 0)
 			{
-				position.EntryPrice = (Math.Abs(amount) * position.EntryPrice + Math.Abs(signed) * price) / (Math.Abs(amount) + Math.Abs(signed));
+				position.EntryPrice = price;
+			}
+			else if(Math.Sign(amount) == Math.Sign(signed))
+			{
+				var total = Math.Abs(amount) + Math.Abs(signed);
+				position.EntryPrice = position.Key.MarketKey.Exchange == ExchangeType.CoinMSmartX
+					? total / (Math.Abs(amount) / position.EntryPrice + Math.Abs(signed) / price)
+					: (Math.Abs(amount) * position.EntryPrice + Math.Abs(signed) * price) / total;
 			}
 			else
 			{
@@ -383,9 +430,17 @@ namespace Exchange
 			var amount = market.Position.Amount;
 			if(amount != 0 && (side == OrderSide.Buy) != (amount > 0) && quantity <= Math.Abs(amount))
 				return (SettlementAsset(security), 0);
-			var value = security.Key.MarketKey.Exchange == ExchangeType.CoinMSmartX ? quantity * security.ContractSize / price : quantity * price;
-			return (SettlementAsset(security), value / market.Position.Leverage);
+			return (SettlementAsset(security), Value(security, quantity, price) / market.Position.Leverage);
 		}
+
+		private static decimal Value(ISecurity security, decimal quantity, decimal price)
+			=> security.Key.MarketKey.Exchange == ExchangeType.CoinMSmartX ? quantity * security.ContractSize / price : quantity * price;
+
+		/// <summary>
+		/// What the open position holds back: its value at entry over the leverage.
+		/// </summary>
+		private static decimal Margin(Market market)
+			=> market.Position.EntryPrice == 0 ? 0 : Value(market.Security, Math.Abs(market.Position.Amount), market.Position.EntryPrice) / market.Position.Leverage;
 
 		private static string SettlementAsset(ISecurity security) => security.Key.MarketKey.Exchange == ExchangeType.CoinMSmartX ? security.BaseActive : security.QuoteActive;
 
@@ -403,56 +458,113 @@ namespace Exchange
 			balance.Locked -= order.LockedAmount;
 			balance.Free += order.LockedAmount;
 			order.LockedAmount = 0;
-			balancesChanged.Invoke(balance);
+			BalanceChanged(balance);
 		}
 
+		private void BalanceChanged(UserBalance balance) => Report(() => balancesChanged.Invoke(balance));
+
+		/// <summary>
+		/// Reports the order as it is now; the user's copy of it takes these values when the report
+		/// arrives.
+		/// </summary>
 		private void OrderChanged(Market market, SimOrder order)
 		{
-			market.Orders.Raise(order);
-			Message(0, order.Status.ToString(), order);
+			var reported = order.Reported;
+			var values = (order.Status, order.ExecutedQuantity, order.ExecutedPrice, order.Commission, order.Pnl);
+			Report(() =>
+			{
+				(reported.Status, reported.ExecutedQuantity, reported.ExecutedPrice, reported.Commission, reported.Pnl) = values;
+				market.Orders.Raise(reported);
+				Message(0, values.Status.ToString(), reported);
+			});
 		}
 
 		private void PositionChanged(Market market)
 		{
 			market.Position.CalculatePnl();
-			market.Position.RaiseChanged();
-			positionsChanged.Invoke(market.Position);
+			Report(() =>
+			{
+				market.Position.RaiseChanged();
+				positionsChanged.Invoke(market.Position);
+			});
 		}
 
+		/// <summary>
+		/// An order as the exchange keeps it; Reported is the user's copy, as the reports tell it.
+		/// </summary>
 		private sealed class SimOrder : UserOrder
 		{
 			public SimOrder(OrderKey key, IExchangeOrder request) : base(key, request)
 			{
+				Reported = new UserOrder(key, request);
 			}
 
+			public UserOrder Reported { get; }
 			public string LockedAsset { get; init; } = string.Empty;
 			public decimal LockedAmount { get; set; }
 		}
 
+		/// <summary>
+		/// The orders of an instrument; Orders and Changed give the user's copies, once reported.
+		/// </summary>
 		private sealed class SimOrders : IUserOrders
 		{
-			private readonly List<IUserOrder> orders = new List<IUserOrder>();
+			private readonly List<SimOrder> orders = new List<SimOrder>();
+			private readonly List<IUserOrder> reported = new List<IUserOrder>();
 			private readonly DisposableAction<IUserOrder> changed = new DisposableAction<IUserOrder>();
 
-			public IReadOnlyList<IUserOrder> Orders => orders.ToList();
+			public IReadOnlyList<IUserOrder> Orders
+			{
+				get
+				{
+					lock(reported)
+						return reported.ToList();
+				}
+			}
+
 			public IDisposable Changed(Action<IUserOrder> handler) => changed.Attach(handler);
-			public void Add(IUserOrder order) => orders.Add(order);
-			public IUserOrder? Find(OrderKey key) => orders.Find(x => x.Key == key);
-			public IEnumerable<SimOrder> Active() => orders.OfType<SimOrder>().Where(x => x.IsOrderActive());
-			public void Raise(IUserOrder order) => changed.Invoke(order);
+			public void Add(SimOrder order) => orders.Add(order);
+			public SimOrder? Find(OrderKey key) => orders.Find(x => x.Key == key);
+			public IEnumerable<SimOrder> Active() => orders.Where(x => x.IsOrderActive());
+
+			public void Raise(IUserOrder order)
+			{
+				lock(reported)
+				{
+					if(!reported.Contains(order))
+						reported.Add(order);
+				}
+				changed.Invoke(order);
+			}
+		}
+
+		/// <summary>
+		/// The book ticker; the first value that a subscriber asks for comes as a report too.
+		/// </summary>
+		private sealed class SimTicker : BookTicker, IBookTicker
+		{
+			private readonly SimulatedExchange exchange;
+
+			public SimTicker(IInstrumentKey key, SimulatedExchange exchange) : base(key)
+			{
+				this.exchange = exchange;
+			}
+
+			IDisposable IBookTicker.Changed(Action<IBookTicker> handler, bool invokeNow)
+				=> exchange.Subscribe(x => Changed(x), handler, invokeNow ? new IBookTicker[] { this } : Array.Empty<IBookTicker>());
 		}
 
 		private sealed class Market
 		{
-			public Market(Security security, decimal leverage)
+			public Market(Security security, decimal leverage, SimulatedExchange exchange)
 			{
 				Security = security;
-				Ticker = new BookTicker(security.Key);
+				Ticker = new SimTicker(security.Key, exchange);
 				Position = new UserPosition(security.Key, security.ContractSize) { Leverage = leverage };
 			}
 
 			public Security Security { get; }
-			public BookTicker Ticker { get; }
+			public SimTicker Ticker { get; }
 			public UserPosition Position { get; }
 			public SimOrders Orders { get; } = new SimOrders();
 			public decimal Price { get; set; }

@@ -47,6 +47,9 @@ public class ClustersTests
         {
             foreach (var price in new[] { 2000.03m, 2000.07m, 2000.01m, 2000.12m, 1999.98m, 2000.04m, 2000.1m })
                 exchange.SetPrice(key, price);
+
+            // The suite subscribed first, so it has each trade before the list has it.
+            SimExchange.Eventually(() => Assert.Equal(7, ticks.Count));
         }
 
         var updater = suite.Updater;

@@ -51,12 +51,9 @@ public class GridBotWindowTests
         Assert.False(window.ChangesApplyCommand.CanExecute(null));
         Choose(bot, eth);
         Assert.Equal("SmartX SpotSmartX ETHUSDT", bot.Name);
-        Assert.Equal(2000.0m, bot.InitPrice);
-        Assert.Equal(0.003m, bot.InitQuantity);
-        Assert.Equal(0.003m, bot.GridQuantity);
-        Assert.Equal(1m, bot.GridStep);
+        SimExchange.Eventually(() => Assert.Equal((2000.0m, 0.003m, 0.003m, 1m), (bot.InitPrice, bot.InitQuantity, bot.GridQuantity, bot.GridStep)));
         SimExchange.Connector.SetPrice(eth, 2100m);
-        Assert.Equal(2100m, bot.BidPrice);
+        SimExchange.Eventually(() => Assert.Equal(2100m, bot.BidPrice));
         Assert.Equal(2000.0m, bot.InitPrice);
 
         // Apply saves the bot in a file of its own and lists it.
@@ -106,16 +103,17 @@ public class GridBotWindowTests
     [Fact]
     public void ChangingTheInstrumentMovesTheBotToOneNewFile()
     {
+        var (coinM, option) = (SimExchange.Key(ExchangeType.CoinMSmartX, "BTCUSD"), SimExchange.Key(ExchangeType.OptionSmartX, "BTC-30000-C"));
         var window = new GridBotSettingsWindowViewModel();
         window.SettingsNewCommand.Execute(null);
         var bot = window.EditItem!;
-        Choose(bot, SimExchange.Key(ExchangeType.CoinMSmartX, "BTCUSD"));
+        Choose(bot, coinM);
         window.ChangesApplyCommand.Execute(null);
         var file = Assert.Single(Files("BTCUSD"));
         var id = Path.GetFileName(file).Split('.')[1];
 
         window.SettingsEditCommand.Execute(bot);
-        Choose(bot, SimExchange.Key(ExchangeType.OptionSmartX, "BTC-30000-C"));
+        Choose(bot, option);
         window.ChangesApplyCommand.Execute(null);
         Assert.Empty(Files("BTCUSD"));
         Assert.Equal($"BTC-30000-C.{id}.json", Path.GetFileName(Assert.Single(Files("BTC-30000-C"))));

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using Exchange;
 using WelteZa.Common.Settings;
 using WelteZa.Components.PnlWidget;
@@ -8,7 +9,9 @@ namespace WelteZa.Tests;
 
 /// <summary>
 /// The simulated exchange, registered once with the connectors manager as the program's start
-/// does, with its timer off; a second connection has no API keys.
+/// does, with its timer off; a second connection has no API keys. A test that reaches it here
+/// plays the program's UI thread: the view models it makes after that post what the exchange's
+/// reports bring to the test's thread, which runs it while it waits in Eventually.
 /// </summary>
 internal static class SimExchange
 {
@@ -20,14 +23,62 @@ internal static class SimExchange
         return Get("sim-1");
     });
 
-    public static SimulatedExchange Connector => Main.Value;
+    public static SimulatedExchange Connector
+    {
+        get
+        {
+            if (SynchronizationContext.Current is not TestThreadContext)
+                SynchronizationContext.SetSynchronizationContext(new TestThreadContext());
+            return Main.Value;
+        }
+    }
 
-    public static SimulatedExchange NoKeys => Main.Value == null ? null! : Get("nokeys");
+    public static SimulatedExchange NoKeys => Connector == null ? null! : Get("nokeys");
 
     public static IInstrumentKey Key(ExchangeType type, string symbol, SimulatedExchange? connector = null)
         => (connector ?? Connector).Securities.Single(x => x.Key.MarketKey.Exchange == type && x.Key.Symbol == symbol).Key;
 
     private static SimulatedExchange Get(string id) => (SimulatedExchange)ConnectorsManager.GetConnector(new ConnectionKey(id))!;
+
+    /// <summary>
+    /// The exchange reports after the call, as a server does: runs what was posted to the test's
+    /// thread and retries the assertion until it holds, for at most five seconds.
+    /// </summary>
+    public static void Eventually(Action assert)
+    {
+        var context = SynchronizationContext.Current as TestThreadContext;
+        var deadline = DateTime.UtcNow.AddSeconds(5);
+        while (true)
+        {
+            context?.Run();
+            try
+            {
+                assert();
+                context?.Run();
+                return;
+            }
+            catch (Exception) when (DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(10);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Holds what is posted to the test's thread until the test runs it.
+    /// </summary>
+    private sealed class TestThreadContext : SynchronizationContext
+    {
+        private readonly ConcurrentQueue<(SendOrPostCallback Callback, object? State)> posted = new();
+
+        public override void Post(SendOrPostCallback d, object? state) => posted.Enqueue((d, state));
+
+        public void Run()
+        {
+            while (posted.TryDequeue(out var item))
+                item.Callback(item.State);
+        }
+    }
 }
 
 [CollectionDefinition("Exchange", DisableParallelization = true)]
@@ -144,6 +195,7 @@ public class PnlWidgetTests
         widget.SetInstrumentKey(key);
 
         // Mid 30000.05 rounds to 30000.1; 5 / 30000.1 rounds up to 0.0002.
+        SimExchange.Eventually(() => Assert.True(widget.IsInitialized));
         Assert.Equal(0.0002m, widget.MinLot);
         Assert.Equal(new[] { 0.0002m, 0.0004m, 0.0006m, 0.0008m, 0.001m }, widget.OrderVolumeRows.Select(x => x.BaseActive));
         Assert.Same(widget.OrderVolumeRows[0], widget.SelectedOrderVolumeRow);
@@ -154,6 +206,7 @@ public class PnlWidgetTests
 
         using var second = new LotWidgetViewModel();
         second.SetInstrumentKey(key);
+        SimExchange.Eventually(() => Assert.True(second.IsInitialized));
         Assert.Equal(0.005m, second.OrderVolumeRows[2].BaseActive);
         Assert.True(second.OrderVolumeRows[2].IsActive);
         Assert.Equal(5, new LotWidgetSettingsStorage().GetOrCreate(key).Items.Count());
@@ -172,16 +225,16 @@ public class PnlWidgetTests
         new ExchangeOrder(key, OrderSide.Buy) { Type = OrderType.Market, Quantity = 0.1m }.OrderInit();
         try
         {
-            Assert.Equal(PositionSide.Long, pnl.PositionSide);
+            SimExchange.Eventually(() => Assert.Equal(PositionSide.Long, pnl.PositionSide));
             exchange.SetPrice(key, 30300.1m);
-            Assert.Equal("+30.000", pnl.PnlAbsoluteText);
+            SimExchange.Eventually(() => Assert.Equal("+30.000", pnl.PnlAbsoluteText));
             Assert.Equal("+1.00%", pnl.PnlPercentageText);
             pnl.SetPnlMode(PnlMode.ROE);
             Assert.Equal("+10.00%", pnl.PnlPercentageText);
             Assert.True(pnl.IsPnlPositive);
 
             exchange.SetPrice(key, 29700.1m);
-            Assert.Equal("-30.000", pnl.PnlAbsoluteText);
+            SimExchange.Eventually(() => Assert.Equal("-30.000", pnl.PnlAbsoluteText));
             Assert.Equal("-10.00%", pnl.PnlPercentageText);
             Assert.False(pnl.IsPnlPositive);
         }
@@ -189,8 +242,7 @@ public class PnlWidgetTests
         {
             key.GetUserPosition().ClosePosition();
         }
-        Assert.Equal(PositionSide.None, pnl.PositionSide);
-        Assert.Equal("0.000", pnl.PnlAbsoluteText);
+        SimExchange.Eventually(() => Assert.Equal((PositionSide.None, "0.000"), (pnl.PositionSide, pnl.PnlAbsoluteText)));
     }
 
     [Fact]
@@ -214,15 +266,15 @@ public class PnlWidgetTests
     public void BalancesUpdateOnlyTheEnabledSides()
     {
         // Coin-margined balances are kept in the base asset only.
+        var key = SimExchange.Key(ExchangeType.SpotSmartX, "BTCUSDT");
         using var coinM = new UserBalanceViewModel();
         coinM.SetInstrumentKey(SimExchange.Key(ExchangeType.CoinMSmartX, "BTCUSD"));
-        Assert.Equal("1.0", coinM.BaseActiveBalance);
+        SimExchange.Eventually(() => Assert.Equal("1.0", coinM.BaseActiveBalance));
         Assert.Equal(LanguagePnlWidgetKeys.NotAvailableKey.Localize(), coinM.QuoteActiveBalance);
 
         using var spot = new UserBalanceViewModel();
-        var key = SimExchange.Key(ExchangeType.SpotSmartX, "BTCUSDT");
         spot.SetInstrumentKey(key);
-        Assert.Equal("1.0", spot.BaseActiveBalance);
-        Assert.Equal(WelteZa.Common.DecimalExtensions.RoundToStep(key.GetUserBalance().Free, 0.1m).ToString(), spot.QuoteActiveBalance);
+        SimExchange.Eventually(() => Assert.Equal("1.0", spot.BaseActiveBalance));
+        SimExchange.Eventually(() => Assert.Equal(WelteZa.Common.DecimalExtensions.RoundToStep(key.GetUserBalance().Free, 0.1m).ToString(), spot.QuoteActiveBalance));
     }
 }

@@ -25,25 +25,34 @@ public class ToastNotificationsTests
         }
     }
 
-    private static List<(ToastLevel Level, ToastCategory Category, string Text)> Record(Action action)
+    /// <summary>
+    /// The toasts whose text holds the given part, once as many as expected have come.
+    /// </summary>
+    private static List<(ToastLevel Level, ToastCategory Category, string Text)> Record(string part, int count, Action action)
     {
         var shown = new List<(ToastLevel, ToastCategory, string)>();
         var service = (ToastService)ToastService.Instance;
         service.CreateView = (_, level, category, text) =>
         {
-            shown.Add((level, category, text));
+            lock (shown)
+            {
+                if (text.Contains(part))
+                    shown.Add((level, category, text));
+            }
             return new ToastView(level, category, text);
         };
         using var notifications = new ToastNotificationsService();
         action();
-        return shown;
+        SimExchange.Eventually(() => Assert.True(shown.Count >= count));
+        lock (shown)
+            return shown.ToList();
     }
 
     [Fact]
     public void ConnectorMessagesToastConnectedDisconnectedAndInvalidKeys()
     {
         var noKeys = SimExchange.NoKeys;
-        var shown = Record(() =>
+        var shown = Record("[NoKeys]", 3, () =>
         {
             noKeys.Disconnect();
             noKeys.Connect();
@@ -63,11 +72,12 @@ public class ToastNotificationsTests
         var exchange = SimExchange.Connector;
         var key = SimExchange.Key(ExchangeType.SpotSmartX, "ETHUSDT");
         exchange.SetPrice(key, 2000);
-        var shown = Record(() =>
+        var shown = Record("ETHUSDT", 5, () =>
         {
             new ExchangeOrder(key, OrderSide.Buy) { Price = 1990, Quantity = 0.01m }.OrderInit();
             exchange.SetPrice(key, 1989);
             new ExchangeOrder(key, OrderSide.Sell) { Type = OrderType.StopMarket, TriggerPrice = 1900, Quantity = 0.01m }.OrderInit();
+            SimExchange.Eventually(() => Assert.Equal(OrderType.StopMarket, key.GetUserOrders().Orders.Last().Type));
             key.GetUserOrders().Orders.Last().OrderClose();
             new ExchangeOrder(key, OrderSide.Buy) { Type = OrderType.Market, Quantity = 900 }.OrderInit();
         });

@@ -42,16 +42,16 @@ public class TradingBotsTests
         try
         {
             service.Start();
-            Assert.Equal(new[] { (OrderSide.Buy, 29997.6m), (OrderSide.Sell, 30002.6m) }, Active(bot));
+            SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29997.6m), (OrderSide.Sell, 30002.6m) }, Active(bot)));
 
             // The buy fills: two buys step down; sells step up from the fill, skipping the taken
             // level and the levels above the highest stop price.
             SimExchange.Connector.SetPrice(Futures, 29997.5m);
-            Assert.Equal(new[] { (OrderSide.Buy, 29992.6m), (OrderSide.Buy, 29995.1m), (OrderSide.Sell, 30000.1m), (OrderSide.Sell, 30002.6m) }, Active(bot));
+            SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29992.6m), (OrderSide.Buy, 29995.1m), (OrderSide.Sell, 30000.1m), (OrderSide.Sell, 30002.6m) }, Active(bot)));
             Assert.Equal(0.001m, Futures.GetUserPosition().Amount);
 
             service.Stop();
-            Assert.Empty(Active(bot));
+            SimExchange.Eventually(() => Assert.Empty(Active(bot)));
             Assert.Equal(0.001m, Futures.GetUserPosition().Amount);
         }
         finally
@@ -70,11 +70,15 @@ public class TradingBotsTests
         try
         {
             service.Start();
+            SimExchange.Eventually(() => Assert.Equal(2, Active(bot).Length));
             SimExchange.Connector.SetPrice(Futures, 29997.5m);
+            SimExchange.Eventually(() => Assert.Equal(5, Active(bot).Length));
             var resting = Active(bot);
             service.Stop();
             Assert.Equal(0m, Futures.GetUserPosition().Amount);
-            Assert.Equal(5, resting.Length);
+
+            // The closing market order is reported after anything that Stop did to the bot's orders.
+            SimExchange.Eventually(() => Assert.Equal((OrderType.Market, OrderStatus.Filled), (Futures.GetUserOrders().Orders.Last().Type, Futures.GetUserOrders().Orders.Last().Status)));
             Assert.Equal(resting, Active(bot));
         }
         finally
@@ -92,13 +96,41 @@ public class TradingBotsTests
         try
         {
             service.Start();
-            Assert.Equal(new[] { (OrderSide.Buy, 29997.6m), (OrderSide.Sell, 30007.6m) }, Active(bot));
-            SimExchange.Connector.SetPrice(Futures, 29997.5m);
-            Assert.Equal(new[] { (OrderSide.Buy, 29995.1m), (OrderSide.Sell, 30002.6m), (OrderSide.Sell, 30007.6m) }, Active(bot));
+            SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29997.6m), (OrderSide.Sell, 30007.6m) }, Active(bot)));
 
-            // The next fill adds a nearer sell at 30000.1; the farther one at 30002.6 is cancelled.
+            // Each fill adds a nearer sell, and the farther one is cancelled, from the first orders on.
+            SimExchange.Connector.SetPrice(Futures, 29997.5m);
+            SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29995.1m), (OrderSide.Sell, 30002.6m) }, Active(bot)));
             SimExchange.Connector.SetPrice(Futures, 29995.0m);
-            Assert.Equal(new[] { (OrderSide.Buy, 29992.6m), (OrderSide.Sell, 30000.1m), (OrderSide.Sell, 30007.6m) }, Active(bot));
+            SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29992.6m), (OrderSide.Sell, 30000.1m) }, Active(bot)));
+        }
+        finally
+        {
+            service.Stop();
+            Cleanup(bot);
+        }
+    }
+
+    [Fact]
+    public void GridJumpPastSeveralOrdersFillsEachOnce()
+    {
+        var bot = NewBot();
+        var service = bot.GetService();
+        try
+        {
+            service.Start();
+            SimExchange.Eventually(() => Assert.Equal(2, Active(bot).Length));
+            SimExchange.Connector.SetPrice(Futures, 29997.5m);
+            SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29992.6m), (OrderSide.Buy, 29995.1m), (OrderSide.Sell, 30000.1m), (OrderSide.Sell, 30002.6m), (OrderSide.Sell, 30005.1m) }, Active(bot)));
+
+            // The jump crosses both buys at once; the next buy at the new ask fills as it is placed.
+            // Then five buys rest below and nine sells above.
+            SimExchange.Connector.SetPrice(Futures, 29990m);
+            SimExchange.Eventually(() => Assert.Equal((5, 9), (Active(bot).Count(x => x.Item1 == OrderSide.Buy), Active(bot).Count(x => x.Item1 == OrderSide.Sell))));
+            var filled = Futures.GetUserOrders().Orders.Where(x => x.IsOrderStrategy(bot.StrategyId) && x.IsOrderFullFilled()).ToList();
+            Assert.Equal(new[] { 29997.6m, 29995.1m, 29992.6m, 29990.1m }, filled.Select(x => x.ExecutedPrice));
+            Assert.Equal(4, bot.Statistic.DealsCount);
+            Assert.Equal(0.004m, Futures.GetUserPosition().Amount);
         }
         finally
         {
@@ -115,8 +147,11 @@ public class TradingBotsTests
         try
         {
             service.Start();
+            SimExchange.Eventually(() => Assert.Equal(2, Active(bot).Length));
             SimExchange.Connector.SetPrice(Futures, 29997.5m);
+            SimExchange.Eventually(() => Assert.Contains((OrderSide.Sell, 30000.1m), Active(bot)));
             SimExchange.Connector.SetPrice(Futures, 30000.1m);
+            SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29990.1m), (OrderSide.Buy, 29992.6m), (OrderSide.Buy, 29995.1m), (OrderSide.Buy, 29997.6m), (OrderSide.Sell, 30002.6m), (OrderSide.Sell, 30005.1m), (OrderSide.Sell, 30007.6m), (OrderSide.Sell, 30010.1m) }, Active(bot)));
             service.Stop();
 
             var statistic = bot.Statistic;
@@ -146,8 +181,8 @@ public class TradingBotsTests
     [Fact]
     public void TableSavesCopiesAndRemovesBots()
     {
-        var table = new TradingBotsTableViewModel();
         var bot = NewBot();
+        var table = new TradingBotsTableViewModel();
         bot.GridStepBuy = 40;
         TradingBotsManager.Save(bot);
         var row = Assert.Single(table.Items, x => x.Settings == bot);
@@ -165,6 +200,7 @@ public class TradingBotsTests
         // A running bot can't be removed.
         row.BotStartStopCommand.Execute(null);
         Assert.False(row.BotSettingsRemoveCommand.CanExecute(null));
+        SimExchange.Eventually(() => Assert.Equal(2, Active(bot).Length));
         row.BotStartStopCommand.Execute(null);
         Cleanup(bot);
 
@@ -214,8 +250,11 @@ public class TradingBotsTests
         try
         {
             service.Start();
-            var entry = Assert.Single(Futures.GetUserOrders().Orders, x => x.IsOrderStrategy(bot.StrategyId) && x.IsOrderActive());
-            Assert.Equal((OrderSide.Sell, 30000.1m, 0.002m), (entry.Side, entry.Price, entry.Quantity));
+            SimExchange.Eventually(() =>
+            {
+                var entry = Assert.Single(Futures.GetUserOrders().Orders, x => x.IsOrderStrategy(bot.StrategyId) && x.IsOrderActive());
+                Assert.Equal((OrderSide.Sell, 30000.1m, 0.002m), (entry.Side, entry.Price, entry.Quantity));
+            });
         }
         finally
         {

@@ -37,6 +37,7 @@ public class TradingTabTests
 
         service.AddTradingTab(key);
         var tab = Assert.IsType<TradingTabViewModel>(layout.ActiveTab);
+        SimExchange.Eventually(() => Assert.True(tab.PnlWidget.LotWidget.IsInitialized));
         Assert.Equal(new[] { typeof(DomPanelViewModel), typeof(FakePanelViewModel) }, PanelTypes(tab));
         var dom = (DomPanelViewModel)tab.Panels.First();
         dom.Multiplicator.Multiplicator = 5;

@@ -82,24 +82,56 @@ public class UserTablesTests
         using var deals = new UserDealsTableViewModel();
         using var positions = new UserPositionsTableViewModel();
         using var balances = new UserBalancesTableViewModel();
-        var dealsBefore = deals.Items.Count;
+        UserOrderItem order = null!;
+        bool IsFuturesUsdt(UserBalanceItem x) => x.Exchange == ExchangeType.FuturesSmartX && x.Asset == "USDT";
 
         key.OrderCreateLimit(OrderSide.Buy, 29000, 0.01m, null).OrderInit();
-        var order = Assert.Single(orders.Items, x => x.Key.InstrumentKey.Equals(key));
+        SimExchange.Eventually(() => order = Assert.Single(orders.Items, x => x.Key.InstrumentKey.Equals(key)));
         Assert.Equal(OrderStatus.New, order.Status);
-        Assert.Contains(balances.Items, x => x.Asset == "USDT" && x.Locked > 0);
+        SimExchange.Eventually(() => Assert.Contains(balances.Items, x => IsFuturesUsdt(x) && x.Locked == 29m));
         key.GetUserOrders().Orders.Where(x => x.Key == order.Key).OrdersClose();
-        Assert.DoesNotContain(orders.Items, x => x.Key == order.Key);
+        SimExchange.Eventually(() => Assert.DoesNotContain(orders.Items, x => x.Key == order.Key));
 
         key.OrderCreateLimit(OrderSide.Buy, 29900, 0.01m, null).OrderInit();
+        SimExchange.Eventually(() => order = Assert.Single(orders.Items, x => x.Key.InstrumentKey.Equals(key)));
         exchange.SetPrice(key, 29800);
-        Assert.Equal(dealsBefore + 1, deals.Items.Count);
-        Assert.Equal(29900, deals.Items.Last().Price);
-        var position = Assert.Single(positions.Items, x => x.Key.Equals(key));
-        Assert.Equal(0.01m, position.Amount);
+        SimExchange.Eventually(() => Assert.Equal(29900, Assert.Single(deals.Items, x => x.Key == order.Key).Price));
+        SimExchange.Eventually(() => Assert.Equal(0.01m, Assert.Single(positions.Items, x => x.Key.Equals(key)).Amount));
 
+        // The open position keeps its margin, 0.01 * 29900 / 10, locked until it is closed.
+        SimExchange.Eventually(() => Assert.Contains(balances.Items, x => IsFuturesUsdt(x) && x.Locked == 29.9m));
         key.GetUserPosition().ClosePosition();
-        Assert.DoesNotContain(positions.Items, x => x.Key.Equals(key));
+        SimExchange.Eventually(() => Assert.DoesNotContain(positions.Items, x => x.Key.Equals(key)));
+        SimExchange.Eventually(() => Assert.Contains(balances.Items, x => IsFuturesUsdt(x) && x.Locked == 0));
+    }
+
+    /// <summary>
+    /// A limit order that crosses the spread fills at once at the book's price with the taker rate,
+    /// as a market order does.
+    /// </summary>
+    [Fact]
+    public void LimitOrderCrossingTheSpreadFillsAtTheBookPriceAsTaker()
+    {
+        var exchange = SimExchange.Connector;
+        var key = SimExchange.Key(ExchangeType.FuturesSmartX, "BTCUSDT");
+        exchange.SetPrice(key, 30000);
+        using var deals = new UserDealsTableViewModel();
+        var id = Guid.NewGuid().ToString("N");
+
+        key.OrderCreateLimit(OrderSide.Buy, 30100, 0.01m, id).OrderInit();
+        try
+        {
+            SimExchange.Eventually(() =>
+            {
+                var order = Assert.Single(key.GetUserOrders().Orders, x => x.ClientOrderId == id);
+                var deal = Assert.Single(deals.Items, x => x.Key == order.Key);
+                Assert.Equal((30000.1m, 0.01m, 0.01m * 30000.1m * 0.0005m), (deal.Price, deal.Quantity, deal.Commission));
+            });
+        }
+        finally
+        {
+            key.GetUserPosition().ClosePosition();
+        }
     }
 
     [Fact]
@@ -115,13 +147,21 @@ public class UserTablesTests
 
         foreach (var price in new[] { 30000m, 30000m, 30010m, 30020m })
             exchange.SetPrice(key, price);
-        Assert.Equal(new[] { 30020m, 30010m, 30000m }, table.Items.Select(x => x.Price));
+        SimExchange.Eventually(() =>
+        {
+            Assert.Equal(new[] { 30020m, 30010m, 30000m }, table.Items.Select(x => x.Price));
+            Assert.Equal(30020m, last?.Price);
+        });
 
         table.IsAggTrade = true;
         for (var i = 0; i < 6; i++)
         {
             var (top, second) = (table.Items[0], table.Items[1]);
+            var before = last;
             exchange.SetPrice(key, 30020);
+
+            // The table subscribed first: its update is posted before the test has the trade.
+            SimExchange.Eventually(() => Assert.NotSame(before, last));
             var merged = last.BuySell == top.Side;
             Assert.Equal(merged ? top.Quantity + last.Quantity : last.Quantity, table.Items[0].Quantity);
             Assert.Same(merged ? second : top, table.Items[1]);
@@ -140,8 +180,7 @@ public class UserTablesTests
         watchlist.AddSymbols(new[] { key });
         SimExchange.Connector.SetPrice(key, 2001);
         var item = Assert.Single(watchlist.WatchlistTable.Items);
-        Assert.Equal(2001, item.LastPrice);
-        Assert.Equal(2001, item.BestBid);
+        SimExchange.Eventually(() => Assert.Equal((2001m, 2001m), (item.LastPrice, item.BestBid)));
 
         watchlist.WatchlistTable.OpenCommand.Execute(item);
         Assert.False(watchlist.WatchlistTable.OpenCommand.CanExecute(null));
