@@ -13,19 +13,14 @@ namespace WelteZa.Tests;
 [Collection("Exchange")]
 public class DomTradingTests
 {
-    /// <summary>
-    /// The view models are made with no synchronization context, so the exchange's reports run
-    /// where they arrive instead of queueing behind other tests on the test runner's threads.
-    /// </summary>
     private static IInstrumentKey Key()
     {
-        SynchronizationContext.SetSynchronizationContext(null);
         var key = SimExchange.Key(ExchangeType.FuturesSmartX, "BTCUSDT");
         SimExchange.Connector.SetPrice(key, 30000);
         return key;
     }
 
-    private static void WaitFor(Func<bool> condition) => Assert.True(SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(10)));
+    private static void WaitFor(Func<bool> condition) => SimExchange.Eventually(() => Assert.True(condition()));
 
     private static List<IUserOrder> Active(IInstrumentKey key) => key.GetUserOrders().Orders.Where(x => x.IsOrderActive()).ToList();
 
