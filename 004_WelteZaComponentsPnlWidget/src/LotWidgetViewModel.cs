@@ -254,14 +254,9 @@ namespace WelteZa.Components.PnlWidget
                 lotWidgetSettings.Save(true);
             }
 
-            // Rows are added on the dispatcher because OrderVolumeRows is bound to the UI; the first
-            // minimum lot comes from the connector's thread, so a build posted from there checks
-            // again.
+            // Rows are added on the dispatcher because OrderVolumeRows is bound to the UI.
             Dispatch(() =>
             {
-                if (IsInitialized)
-                    return;
-
                 int i = 0;
                 foreach (var itemSettings in lotWidgetSettings.Items)
                 {
@@ -328,7 +323,9 @@ namespace WelteZa.Components.PnlWidget
         }
 
         /// <summary>
-        /// Only the first minimum lot starts initialization; later ones only update MinLot.
+        /// Only the first minimum lot starts initialization; later ones only update MinLot. It comes
+        /// from the connector's thread, so initialization runs on the dispatcher, as the instrument
+        /// change does, and one build stops the other.
         /// </summary>
         private void MinLotChanged(decimal minLot)
         {
@@ -337,7 +334,7 @@ namespace WelteZa.Components.PnlWidget
             MinLot = minLot;
             if (isFirstEventMinLot)
             {
-                TryInitialize();
+                Dispatch(TryInitialize);
             }
         }
     }
