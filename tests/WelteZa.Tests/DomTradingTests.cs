@@ -95,7 +95,7 @@ public class DomTradingTests
             dom.Execute(HotKeyAction.MarketBuyOrder, 0);
             WaitFor(() => position.Amount == 0.01m);
             dom.Execute(HotKeyAction.ReversePosition, 0);
-            WaitFor(() => position.Amount == -0.01m);
+            WaitFor(() => position.Amount == -0.01m && Active(key).Count == 0);
 
             // Above the price a short's stop is a stop loss; it buys back the whole position.
             dom.Execute(HotKeyAction.SLorTPOrder, 30001);
