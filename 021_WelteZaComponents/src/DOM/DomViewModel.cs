@@ -77,7 +77,7 @@ public class DomViewModel : InstrumentViewModel, IHasSettings
     }
 
     /// <summary>
-    /// Compact shows only the levels with volume.
+    /// Compact shows only the levels with volume in the book or in the user's orders.
     /// </summary>
     public DomMode Mode
     {
@@ -255,7 +255,7 @@ public class DomViewModel : InstrumentViewModel, IHasSettings
             book.Asks.TryGetValue(price, out var ask) ? ask.Volume : 0,
             book.Bids.TryGetValue(price, out var bid) ? bid.Volume : 0,
             orders.GetValueOrDefault(price)))
-            .Where(x => mode == DomMode.Full || x.AskVolume + x.BidVolume > 0)
+            .Where(x => mode == DomMode.Full || x.AskVolume + x.BidVolume + x.OrdersVolume > 0)
             .ToList();
     }
 }
