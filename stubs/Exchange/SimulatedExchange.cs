@@ -199,7 +199,9 @@ namespace Exchange
 				}
 				var isMarket = request.Type is OrderType.Market or OrderType.StopMarket or OrderType.TakeProfit or OrderType.StopLoss;
 				var price = isMarket ? (request.Side == OrderSide.Buy ? market.Ticker.BestAskPrice : market.Ticker.BestBidPrice) : request.Price;
-				if(!isMarket && (price <= 0 || price % security.Price.Increment != 0))
+				var hasTrigger = request.Type is not (OrderType.Market or OrderType.Limit);
+				if(!isMarket && (price <= 0 || price % security.Price.Increment != 0)
+					|| hasTrigger && (request.TriggerPrice <= 0 || request.TriggerPrice % security.Price.Increment != 0))
 				{
 					Refuse(BadRequest, "Invalid price", request);
 					return;

@@ -72,13 +72,14 @@ public class ToastNotificationsTests
         var exchange = SimExchange.Connector;
         var key = SimExchange.Key(ExchangeType.SpotSmartX, "ETHUSDT");
         exchange.SetPrice(key, 2000);
-        var shown = Record("ETHUSDT", 5, () =>
+        var shown = Record("ETHUSDT", 6, () =>
         {
             new ExchangeOrder(key, OrderSide.Buy) { Price = 1990, Quantity = 0.01m }.OrderInit();
             exchange.SetPrice(key, 1989);
             new ExchangeOrder(key, OrderSide.Sell) { Type = OrderType.StopMarket, TriggerPrice = 1900, Quantity = 0.01m }.OrderInit();
             SimExchange.Eventually(() => Assert.Equal(OrderType.StopMarket, key.GetUserOrders().Orders.Last().Type));
             key.GetUserOrders().Orders.Last().OrderClose();
+            new ExchangeOrder(key, OrderSide.Buy) { Type = OrderType.StopMarket, TriggerPrice = 0, Quantity = 0.01m }.OrderInit();
             new ExchangeOrder(key, OrderSide.Buy) { Type = OrderType.Market, Quantity = 900 }.OrderInit();
         });
 
@@ -88,10 +89,11 @@ public class ToastNotificationsTests
             "[Simulated] BuyKey LimitKey\n@1990 QuantityKey 0.01 ETHUSDT FilledKey",
             "[Simulated] StopMarketKey SellKey\nQuantityKey 0.01 ETHUSDT NewKey TriggerKey @1900",
             "[Simulated] StopMarketKey SellKey\nQuantityKey 0.01 ETHUSDT CanceledKey TriggerKey @1900",
+            "[Simulated] ETHUSDT: Invalid price",
             "[Simulated] ETHUSDT: Insufficient balance",
         }, shown.Select(x => x.Text));
         Assert.All(shown.Take(4), x => Assert.Equal((ToastLevel.Info, ToastCategory.Orders), (x.Level, x.Category)));
-        Assert.Equal(ToastLevel.Warning, shown[4].Level);
+        Assert.All(shown.Skip(4), x => Assert.Equal(ToastLevel.Warning, x.Level));
     }
 
     [Fact]
