@@ -6,8 +6,8 @@ using WelteZa.UI.Kit;
 namespace WelteZa.TradingTab;
 
 /// <summary>
-/// Code-behind of the order book templates: hands the ladder's key presses, mouse presses on its
-/// rows (with the row's price) and wheel notches to the panel's order book.
+/// Code-behind of the order book templates: hands the ladder's key and mouse presses (with the
+/// price of the row under the pointer) and wheel notches to the panel's order book.
 /// </summary>
 public partial class DomPanel : ResourceDictionary
 {
@@ -22,7 +22,9 @@ public partial class DomPanel : ResourceDictionary
     {
         // While Alt is held, WPF reports Key.System and puts the real key in SystemKey.
         heldKey = e.Key == Key.System ? e.SystemKey : e.Key;
-        e.Handled = Dom(sender).Track(new TrackMouseKeyboardArgs { Key = heldKey, Modifiers = Keyboard.Modifiers }, null);
+        // A key press acts at the price of the row under the mouse pointer, as a mouse press does.
+        var row = ((UIElement)sender).IsMouseOver ? (Mouse.DirectlyOver as FrameworkElement)?.DataContext as DomLevel : null;
+        e.Handled = Dom(sender).Track(new TrackMouseKeyboardArgs { Key = heldKey, Modifiers = Keyboard.Modifiers }, row?.Price);
     }
 
     private void OnKeyUp(object sender, KeyEventArgs e) => heldKey = Key.None;

@@ -16,6 +16,8 @@ namespace WelteZa.UI.Kit.HotKeys
 
         public bool? IsMarketBuyAsk => hotKeysStorage.IsMarketBuyAsk;
 
+        public bool IsLimitShared => hotKeysStorage.IsLimitShared;
+
         /// <summary>
         /// Returns None for an empty press or when no binding matches.
         /// </summary>

@@ -46,6 +46,12 @@ namespace WelteZa.UI.Kit.HotKeys
         }
 
         /// <summary>
+        /// Whether limit buy and limit sell share their primary combination, so that the row's side
+        /// tells them apart.
+        /// </summary>
+        public bool IsLimitShared => storage[HotKeyAction.LimitBuyOrder].Primary.Equals(storage[HotKeyAction.LimitSellOrder].Primary);
+
+        /// <summary>
         /// All actions except None, which never gets a binding.
         /// </summary>
         private IEnumerable<HotKeyAction> HotKeyActionsEnum => Enum.GetValues(typeof(HotKeyAction)).Cast<HotKeyAction>().Where(p => p != HotKeyAction.None);

@@ -10,5 +10,6 @@ namespace WelteZa.UI.Kit.HotKeys
         /// </summary>
         HotKeyAction GetAction(Key key, ModifierKeys modifiers, System.Windows.Input.MouseButton? mouseKey);
         bool? IsMarketBuyAsk { get; }
+        bool IsLimitShared { get; }
     }
 }

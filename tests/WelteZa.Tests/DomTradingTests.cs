@@ -85,6 +85,46 @@ public class DomTradingTests
     }
 
     [Fact]
+    public void ALimitPressKeepsItsSideUnlessLimitBuyAndSellShareTheirBinding()
+    {
+        var key = Key();
+        using var dom = OpenDom(key);
+        try
+        {
+            // Bound apart, a sell below the mid price stays a sell and fills at the bid; shared, the
+            // row's side makes the same press a buy that rests there.
+            dom.Track(HotKeyAction.LimitSellOrder, 29999.5m, false, null);
+            dom.Track(HotKeyAction.LimitSellOrder, 29999.5m, true, null);
+            WaitFor(() => key.GetUserPosition().Amount == -0.01m && Shown(dom, 29999.5m) == 0.01m);
+            Assert.Equal(OrderSide.Buy, Active(key).Single().Side);
+        }
+        finally
+        {
+            Clean(key);
+        }
+    }
+
+    [Fact]
+    public void WithGroupedPricesAnOrderShowsAndIsCancelledInTheRowTheBookPutsItsPriceIn()
+    {
+        var key = Key();
+        using var dom = OpenDom(key);
+        try
+        {
+            // Mid price 30000.05: the book puts 29998.4 into the bid row 29998.0.
+            dom.Multiplicator = 5;
+            dom.Execute(HotKeyAction.StopLimitSell, 29998.4m);
+            WaitFor(() => Shown(dom, 29998.0m) == 0.01m);
+            dom.Execute(HotKeyAction.CancelSelectedOrder, 29998.0m);
+            WaitFor(() => Active(key).Count == 0);
+        }
+        finally
+        {
+            Clean(key);
+        }
+    }
+
+    [Fact]
     public void ReverseTurnsThePositionStopGoesOnTheClosingSideAndCancelPositionClosesIt()
     {
         var key = Key();

@@ -113,20 +113,28 @@ public class DomViewModel : InstrumentViewModel, IHasSettings
     public void SetSettings(CommonSettings section) => Settings.SetSettings(section.GetOrCreate<DomSettings>());
 
     /// <summary>
-    /// Carries out the action bound to a key or mouse press; price is the pressed row's. Where buy
-    /// and sell share a binding the row's side tells them apart: a limit press sells above the mid
-    /// price and buys below it, a market press follows the market side of the hot keys.
+    /// Carries out the action bound to a key or mouse press; price is the row's under the pointer.
     /// </summary>
     public bool Track(TrackMouseKeyboardArgs args, decimal? price)
     {
-        var action = args.ToHotKeyActionType();
+        var hotKeys = HotKeysService.Instance;
+        return Track(args.ToHotKeyActionType(), price, hotKeys.IsLimitShared, hotKeys.IsMarketBuyAsk);
+    }
+
+    /// <summary>
+    /// Carries out a pressed action. Where buy and sell share a binding the row's side tells them
+    /// apart: a shared limit press sells above the mid price and buys below it, a market press
+    /// follows the market side of the hot keys.
+    /// </summary>
+    public bool Track(HotKeyAction action, decimal? price, bool isLimitShared, bool? isMarketBuyAsk)
+    {
         if (price is { } rowPrice)
         {
             var isAsk = IsAsk(rowPrice);
-            if (action is HotKeyAction.LimitBuyOrder or HotKeyAction.LimitSellOrder)
+            if (isLimitShared && action is HotKeyAction.LimitBuyOrder or HotKeyAction.LimitSellOrder)
                 action = isAsk ? HotKeyAction.LimitSellOrder : HotKeyAction.LimitBuyOrder;
-            else if (action is HotKeyAction.MarketBuyOrder or HotKeyAction.MarketSellOrder && HotKeysService.Instance.IsMarketBuyAsk is { } isMarketBuyAsk)
-                action = isAsk == isMarketBuyAsk ? HotKeyAction.MarketBuyOrder : HotKeyAction.MarketSellOrder;
+            else if (action is HotKeyAction.MarketBuyOrder or HotKeyAction.MarketSellOrder && isMarketBuyAsk is { } isBuyAsk)
+                action = isAsk == isBuyAsk ? HotKeyAction.MarketBuyOrder : HotKeyAction.MarketSellOrder;
         }
 
         Execute(action, price ?? 0);
@@ -218,13 +226,13 @@ public class DomViewModel : InstrumentViewModel, IHasSettings
 
     /// <summary>
     /// The row that shows an order: its trigger price while it has one, else its price, rounded
-    /// into a level as the book's sides are (sells up, buys down).
+    /// into a level as the book groups it (up above the mid price, down below it).
     /// </summary>
     private decimal RowPrice(IUserOrder order)
     {
         var price = order.TriggerPrice != 0 ? order.TriggerPrice : order.Price;
         var step = trackRange.Step;
-        return step == 0 ? price : (order.Side == OrderSide.Sell ? Math.Ceiling(price / step) : Math.Floor(price / step)) * step;
+        return step == 0 ? price : (IsAsk(price) ? Math.Ceiling(price / step) : Math.Floor(price / step)) * step;
     }
 
     /// <summary>
