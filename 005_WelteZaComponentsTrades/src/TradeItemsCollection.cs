@@ -143,6 +143,7 @@ internal class TradeItemsCollection
             }
 
             lastItem.Quantity += item.Quantity;
+            lastItem.Radius = UseSegregation ? GetRadius(lastItem.Quantity) : (double?)null;
             lastItem.FormattedQuantityString = GetFormatedQuantityString(lastItem.Quantity);
             lastItem.OriginalQuantityString = GetOriginalQuantityString(lastItem.Quantity);
 

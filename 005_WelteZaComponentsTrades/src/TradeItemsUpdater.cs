@@ -40,8 +40,9 @@ internal class TradeItemsUpdater : BaseUpdater
             isSettingsChanged = false;
             trades.LevelStep = TrackRange.Step;
 
-            updateBuffer.ForEach(x => trades.Update(x));
-            updateBuffer.Clear();
+            // Only the ticks walked here leave the buffer; one that arrives meanwhile waits for the
+            // next flush.
+            updateBuffer.ForEach(x => { updateBuffer.Remove(x); trades.Update(x); });
 
             tradesAction.Invoke(trades);
         }

@@ -35,7 +35,7 @@ public class TradesTests
         Assert.True(first.IsAggregateItem);
         Assert.Equal((1500.5m, 101m, 100m), (first.Quantity, first.HighPrice, first.LowPrice));
         Assert.Equal(new[] { "2K", "5", "2M", "3B" }, Enumerable.Range(0, 4).Select(i => items[i].FormattedQuantityString));
-        Assert.Equal(new double?[] { 1, 5, 15, 15 }, Enumerable.Range(0, 4).Select(i => items[i].Radius));
+        Assert.Equal(new double?[] { 15, 5, 15, 15 }, Enumerable.Range(0, 4).Select(i => items[i].Radius));
 
         items.DecimalPlaces = 2;
         Assert.Equal("5.00", items[1].FormattedQuantityString);
@@ -84,7 +84,7 @@ public class TradesTests
     }
 
     [Fact]
-    public void SavedSettingsAreInEffectWhenTheTapeOpens()
+    public void TapeOpensWithSavedSettingsAndAppliesEveryBufferedTick()
     {
         var range = new TrackRange(10);
         range.SetRange(new InclusiveRange(0, 0, 1));
@@ -97,6 +97,17 @@ public class TradesTests
         updater.Update(true);
 
         Assert.Equal((true, 2, false, true), (shown!.UseSegregation, shown.DecimalPlaces, shown.ShowConnectorLine, shown.ShowAggregatedTrades));
+
+        // Ticks that the feed buffers while a flush runs are applied by a later flush, none lost.
+        var feed = Task.Run(() =>
+        {
+            for (var i = 0; i < 20_000; i++)
+                updater.Update(new Tick(Key, 5, 100, 1, OrderSide.Buy));
+        });
+        while (!feed.IsCompleted)
+            updater.Update(false);
+        updater.Update(false);
+        Assert.Equal(20_000m, shown.Reverse().First().Quantity);
     }
 
     [Fact]
