@@ -34,9 +34,9 @@ namespace WelteZa.Components.Trades
 
         protected override Size MeasureCore(Size availableSize)
         {
-            // Hidden items measure as empty, so the panel collapses them.
+            // Hidden items measure as zero, so the panel collapses them.
             if (!isVisible)
-                return Size.Empty;
+                return new Size();
 
             var itemHeight = ExTradesDrawers.TextDrawer.ItemHeight;
             return new Size(availableSize.Width, itemHeight);
@@ -64,7 +64,7 @@ namespace WelteZa.Components.Trades
 
             // Centers the text vertically within the row.
             var centerOffset = (ExTradesDrawers.TextDrawer.ItemHeight - ExTradesDrawers.TextDrawer.FontHeight) / 2;
-            ExTradesDrawers.TextDrawer.DrawText(new Point(RenderSize.Width - 80, y + centerOffset), volumeText, dc);
+            ExTradesDrawers.TextDrawer.DrawText(new Point(RenderSize.Width - textWidth - VolumeTextRightMargin, y + centerOffset), volumeText, dc);
         }
     }
 }

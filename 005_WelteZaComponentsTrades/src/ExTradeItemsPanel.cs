@@ -91,11 +91,12 @@ namespace WelteZa.Components.Trades
 
       protected sealed override Size ArrangeOverride(Size finalSize)
       {
+         // With no trades placed, no connector line is left from an earlier pass.
+         connectors.Clear();
          if (Items.Any())
          {
             if (TrackRange?.IsCalculated ?? false)
             {
-               connectors.Clear();
                // Starts past the right edge; each item moves X left by its width plus the gap
                // before it is placed.
                Rect rect = new Rect(new Point(finalSize.Width, 0), finalSize);
@@ -134,9 +135,8 @@ namespace WelteZa.Components.Trades
 
       protected override void OnRender(DrawingContext dc)
       {
-         // A line needs at least two points, but this check also skips drawing when there are
-         // exactly two.
-         if (trades != null && trades.ShowConnectorLine && connectors.Count > 2)
+         // A line needs at least two points.
+         if (trades != null && trades.ShowConnectorLine && connectors.Count >= 2)
          {
             for (int i = 0; i < connectors.Count - 1; ++i)
             {

@@ -9,7 +9,7 @@ namespace WelteZa.Components.Trades
    /// <summary>
    /// One price row: a right-aligned cumulative volume bar and an optional grid line under it.
    /// </summary>
-   [DebuggerDisplay("Level={Level}, Volume={VolumePercentage}%, OrderSide={OrderSide}")]
+   [DebuggerDisplay("Level={Level}, Volume={VolumePercentage}%, LevelType={LevelType}")]
    public class ExTradeLevel : UIElement
    {
       private OrderBookSide levelType;

@@ -1,4 +1,5 @@
 using WelteZa.Common;
+using WelteZa.Connectors.Common;
 using WelteZa.UI.Kit;
 using System;
 using System.Windows;
@@ -30,6 +31,13 @@ namespace WelteZa.Components.Trades
                levelElement.LevelType = level.LevelType;
                levelElement.IsGridLevel = level.IsGridLevel;
                levelElement.ShowCumulativeVolumes = levels.ShowCumulativeVolumes;
+            }
+            else
+            {
+               // A price outside the levels shows no bar and no grid line.
+               levelElement.VolumePercentage = 0;
+               levelElement.LevelType = OrderBookSide.None;
+               levelElement.IsGridLevel = false;
             }
          }
       }

@@ -148,6 +148,11 @@ namespace WelteZa.Components.Trades
 
       private void TrackRangeChangeHandler()
       {
+         if (TrackRange == null)
+         {
+            return;
+         }
+
          // True only if the flag changes; the local range is rescaled only when switching between
          // using the incoming range's row count and not.
          if (FieldHelper.SetValue(ref useDomTrackRange, levelsCount == TrackRange.Count))

@@ -3,7 +3,7 @@ using WelteZa.Connectors.Common;
 
 namespace WelteZa.Components.Trades;
 
-[DebuggerDisplay("Level={Price}, Volume={Volume}, OrderSide={OrderSide}")]
+[DebuggerDisplay("Level={Price}, Volume={Volume}, LevelType={LevelType}")]
 internal class TradeLevel
 {
     /// <summary>
