@@ -24,8 +24,9 @@ internal class GridBotSettingsWindowViewModel : ExNotifyBase
         settingsNewCommand = new DelegateCommand(() => { EditItem = GridBotSettingsViewModel.Create(); });
         settingsRemoveCommand = new DelegateCommand<GridBotSettingsViewModel>(RemoveHandler);
         settingsEditCommand = new DelegateCommand<GridBotSettingsViewModel>(x => { EditItem = x; });
-        // Apply is enabled only while an item is selected and differs from its model.
-        changesApplyCommand = new DelegateCommand(ApplyHandler, () => { return editItem?.IsChanged ?? false; });
+        // Apply is enabled only while an item is selected, has an instrument (its file is named
+        // after it) and differs from its model.
+        changesApplyCommand = new DelegateCommand(ApplyHandler, () => { return editItem?.IsChanged == true && editItem.InstrumentKey is not null; });
         changesCancelCommand = new DelegateCommand(CancelHandler);
 
         GridBotSettingsCollection.GetItems().ForEach(x => items.Add(GridBotSettingsViewModel.Create(x)));
@@ -59,6 +60,10 @@ internal class GridBotSettingsWindowViewModel : ExNotifyBase
                 if (oldItem is not null)
                     oldItem.PropertyChanged -= OnEditItemChanged;
 
+                // A new bot left without apply is disposed, so its quote subscription and timer stop.
+                if (oldItem is not null && !items.Contains(oldItem))
+                    oldItem.Dispose();
+
                 if (editItem is not null)
                     editItem.PropertyChanged += OnEditItemChanged;
             }
@@ -70,6 +75,7 @@ internal class GridBotSettingsWindowViewModel : ExNotifyBase
         items.Remove(viewModel);
         // Reset returns the model that is deleted and discards any unsaved edits.
         GridBotSettingsCollection.Delete(viewModel.Reset());
+        viewModel.Dispose();
     }
 
     private void ApplyHandler()

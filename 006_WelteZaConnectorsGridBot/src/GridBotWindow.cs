@@ -25,8 +25,12 @@ namespace WelteZa.Connectors.GridBot
         {
 
             // Each open discards earlier state with a new view model; the window is reused per
-            // command instance.
-            window ??= new GridBotWindow();
+            // command instance until it is closed, since a closed window can't be shown again.
+            if (window == null)
+            {
+                window = new GridBotWindow();
+                window.Closed += (s, a) => window = null;
+            }
             window.DataContext = new GridBotViewModel();
             window.Show();
             CanExecuteChanged?.Invoke(this, EventArgs.Empty);

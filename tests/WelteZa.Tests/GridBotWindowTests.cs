@@ -49,6 +49,8 @@ public class GridBotWindowTests
         window.SettingsNewCommand.Execute(null);
         var bot = window.EditItem!;
         Assert.False(window.ChangesApplyCommand.CanExecute(null));
+        bot.Name = "No instrument";
+        Assert.False(window.ChangesApplyCommand.CanExecute(null));
         Choose(bot, eth);
         Assert.Equal("SmartX SpotSmartX ETHUSDT", bot.Name);
         SimExchange.Eventually(() => Assert.Equal((2000.0m, 0.003m, 0.003m, 1m), (bot.InitPrice, bot.InitQuantity, bot.GridQuantity, bot.GridStep)));
