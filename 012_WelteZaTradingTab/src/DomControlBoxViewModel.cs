@@ -25,6 +25,7 @@ internal class DomControlBoxViewModel : ControlBoxViewModel
 
     public override void SetInstrumentKey(IInstrumentKey instrumentKey)
     {
+        base.SetInstrumentKey(instrumentKey);
         Multiplicator.SetInstrumentKey(instrumentKey);
     }
 

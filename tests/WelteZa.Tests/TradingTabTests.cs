@@ -50,6 +50,7 @@ public class TradingTabTests
         SimExchange.Eventually(() => Assert.True(tab.PnlWidget.LotWidget.IsInitialized));
         Assert.Equal(new[] { typeof(DomPanelViewModel), typeof(FakePanelViewModel) }, PanelTypes(tab));
         var dom = (DomPanelViewModel)tab.Panels.First();
+        Assert.Equal("BTCUSDT", ((ControlBoxViewModel)dom.ControlBoxViewModel!).Symbol.Symbol);
         dom.Multiplicator.Multiplicator = 5;
         dom.Dom.Settings.LabelRoundLevel = 4;
 
