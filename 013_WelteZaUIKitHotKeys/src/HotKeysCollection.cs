@@ -252,7 +252,7 @@ namespace WelteZa.UI.Kit.HotKeys
 
             // A modifier alone, such as Ctrl with no key and no mouse button, is rejected. This
             // result takes precedence over any clash found above.
-            if (hotKey.Key == Key.None && hotKey.Modifiers != ModifierKeys.None && mouseKeyType == MouseButton.No)
+            if (hotKey?.Key == Key.None && hotKey.Modifiers != ModifierKeys.None && mouseKeyType == MouseButton.No)
             {
                 return LanguageHotKeysWindowKeys.ForbiddenErrorKey.Localize();
             }
@@ -260,7 +260,7 @@ namespace WelteZa.UI.Kit.HotKeys
             // Relies on enum declaration order: only actions declared before SelectMultiplicator1
             // are barred from the reserved keys. Reserved keys combined with a mouse button are
             // allowed.
-            if (LookupLists.ReservedKeys.Any(x => x.Key == hotKey.Key && x.Modifiers == hotKey.Modifiers) &&
+            if (LookupLists.ReservedKeys.Any(x => x.Key == hotKey?.Key && x.Modifiers == hotKey.Modifiers) &&
                 mouseKeyType == MouseButton.No && hotKeyAction < HotKeyAction.SelectMultiplicator1)
             {
                 return LanguageHotKeysWindowKeys.ForbiddenErrorKey.Localize();
