@@ -16,6 +16,7 @@ internal class ClustersPanelViewModel : PanelViewModel, IHasTrackRange, IHasGrid
 
     private readonly ClustersControlBoxViewModel controlBoxViewModel;
     private ClusterSuiteViewModel clusterViewModel;
+    private IDisposable? generalSettingsHandler;
 
     public ClustersPanelViewModel()
     {
@@ -72,9 +73,9 @@ internal class ClustersPanelViewModel : PanelViewModel, IHasTrackRange, IHasGrid
         if (Settings is not null)
             clusterViewModel.SetSettings(Settings);
 
-        // Each call adds one more general-settings handler, undone only when the panel is
-        // disposed.
-        AttachDispose(GeneralSettings.AddChangedHandler(GeneralSettingsChanged));
+        // A later call replaces the general-settings handler rather than adding one more.
+        generalSettingsHandler?.Dispose();
+        AttachDispose(generalSettingsHandler = GeneralSettings.AddChangedHandler(GeneralSettingsChanged));
     }
 
     protected override void SetSettingsInternal(WelteZa.Common.Settings.CommonSettings settings)

@@ -23,6 +23,8 @@ internal class DomPanelViewModel : PanelViewModel, IHasTradingQuantity
     /// </summary>
     private readonly DisposableAction<int> multiplicatorAction;
     private DomViewModel domViewModel;
+    private IDisposable? generalSettingsHandler;
+    private IDisposable? multiplicatorHandler;
 
     public DomPanelViewModel()
     {
@@ -75,10 +77,12 @@ internal class DomPanelViewModel : PanelViewModel, IHasTradingQuantity
         if (Settings is not null)
             domViewModel.SetSettings(Settings);
 
-        AttachDispose(GeneralSettings.AddChangedHandler(GeneralSettingsChanged));
+        generalSettingsHandler?.Dispose();
+        AttachDispose(generalSettingsHandler = GeneralSettings.AddChangedHandler(GeneralSettingsChanged));
 
-        // Registered on every SetViewModel call, so calling it twice sends each change twice.
-        domControlBoxViewModel.Multiplicator.OnChanged(MultiplicatorHandler);
+        // A later call replaces the handler, so each change is still relayed once.
+        multiplicatorHandler?.Dispose();
+        multiplicatorHandler = domControlBoxViewModel.Multiplicator.OnChanged(MultiplicatorHandler);
 
         domViewModel.SelectMultiplicator = index => Multiplicator.Multiplicator = Multiplicator.Multiplicators[index];
     }

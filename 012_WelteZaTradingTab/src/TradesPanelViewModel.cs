@@ -15,6 +15,7 @@ internal class TradesPanelViewModel : PanelViewModel, IHasTrackRange, IHasMultip
 
     private readonly TradesControlBoxViewModel tradesControlBox;
     private TradesViewModel tradesViewModel;
+    private IDisposable? generalSettingsHandler;
 
     public TradesPanelViewModel()
     {
@@ -67,7 +68,8 @@ internal class TradesPanelViewModel : PanelViewModel, IHasTrackRange, IHasMultip
         if (Settings is not null)
             tradesViewModel.SetSettings(Settings);
 
-        AttachDispose(GeneralSettings.AddChangedHandler(GeneralSettingsChanged));
+        generalSettingsHandler?.Dispose();
+        AttachDispose(generalSettingsHandler = GeneralSettings.AddChangedHandler(GeneralSettingsChanged));
     }
 
 
