@@ -86,7 +86,7 @@ internal class GridBotService : ITradingBotService
         // when cancel-on-stop is set.
         if (!running)
         {
-            if (TradingBotsManager.CancelOrdersOnStop) order.OrderClose();
+            if (TradingBotsManager.CancelOrdersOnStop && order.IsOrderStrategy(strategyId)) order.OrderClose();
             return;
         }
 

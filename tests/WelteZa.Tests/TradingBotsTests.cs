@@ -40,6 +40,10 @@ public class TradingBotsTests
         var bot = NewBot();
         bot.HighestStopPrice = 30003m;
         var service = bot.GetService();
+        // The first report of a manual order stops the bot before the bot's own handler gets it,
+        // as a report in flight at Stop does.
+        var stops = 0;
+        using var stopper = Futures.GetUserOrders().Changed(x => { if (x.ClientOrderId == "manual" && stops++ == 0) service.Stop(); });
         try
         {
             service.Start();
@@ -51,12 +55,18 @@ public class TradingBotsTests
             SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29992.6m), (OrderSide.Buy, 29995.1m), (OrderSide.Sell, 30000.1m), (OrderSide.Sell, 30002.6m) }, Active(bot)));
             Assert.Equal(0.001m, Futures.GetUserPosition().Amount);
 
-            service.Stop();
+            Futures.OrderCreateLimit(OrderSide.Buy, 29000m, 0.001m, "manual").OrderInit();
             SimExchange.Eventually(() => Assert.Empty(Active(bot)));
             Assert.Equal(0.001m, Futures.GetUserPosition().Amount);
+
+            // The bot cancels only its own orders: a later manual order is reported after the
+            // first one, which is still active.
+            Futures.OrderCreateLimit(OrderSide.Buy, 29000m, 0.001m, "manual").OrderInit();
+            SimExchange.Eventually(() => Assert.Equal(2, Futures.GetUserOrders().Orders.Count(x => x.ClientOrderId == "manual" && x.IsOrderActive())));
         }
         finally
         {
+            Futures.GetUserOrders().Orders.Where(x => x.ClientOrderId == "manual").OrdersClose();
             Cleanup(bot);
         }
     }
