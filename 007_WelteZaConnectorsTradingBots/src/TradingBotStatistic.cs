@@ -65,8 +65,6 @@ internal class TradingBotStatistic
 		var key = settings.InstrumentKey;
 
 		fileName = null;
-		// Reset does not clear commission or turnover, so those values survive when no statistics
-		// file exists.
 		Reset();
 
 		// Without an instrument key, fileName stays null, and FileSave and FileDelete do nothing.
@@ -86,6 +84,8 @@ internal class TradingBotStatistic
 			}
 			catch (Exception)
 			{
+				// A partly read file leaves no partial totals.
+				Reset();
 			}
 		}
 	}
@@ -146,6 +146,8 @@ internal class TradingBotStatistic
 		totalVolume = default;
 		totalPnl = default;
 		botPosition = default;
+		commission = default;
+		turnover = default;
 		dealsCount = default;
 	}
 
