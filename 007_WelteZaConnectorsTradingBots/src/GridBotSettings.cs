@@ -99,11 +99,10 @@ internal sealed class GridBotSettings : TradingBotSettings
 			{
 				switch (reader.GetString())
 				{
-					// The property name is skipped, and the loop's next Read lands on its value.
-					// That value is neither a PropertyName nor an EndObject, so it is passed over,
-					// and AlwaysInPosition keeps its default.
 					case "alwaysInPosition":
-						continue;
+						reader.Read(); // PropertyValue
+						AlwaysInPosition = reader.GetBoolean();
+						break;
 
 					case "initPriceIsMarket":
 						reader.Read(); // PropertyValue
@@ -193,5 +192,6 @@ internal sealed class GridBotSettings : TradingBotSettings
 		writer.WriteNumber("gridStepBuy", GridStepBuy);
 		writer.WriteNumber("gridStepSell", GridStepSell);
 		writer.WriteBoolean("useStopPriceForTpSl", UseStopPriceForTpSl);
+		writer.WriteBoolean("alwaysInPosition", AlwaysInPosition);
 	}
 }

@@ -174,13 +174,19 @@ public class TradingBotsTests
             Assert.Equal((29.9976m + 30.0001m) * 0.0002m, statistic.Commission);
             Assert.True(statistic.LastStartTime > 0);
 
+            bot.AlwaysInPosition = false;
             TradingBotsManager.Save(bot);
             statistic.FileSave();
             var loaded = new GridBotSettings();
             Assert.True(loaded.LoadFile(bot.FileName!));
             Assert.Equal(bot.StrategyId, loaded.StrategyId);
+            Assert.False(loaded.AlwaysInPosition);
             Assert.Equal(0.0025m, loaded.Statistic.TotalPnl);
             Assert.Equal(2, loaded.Statistic.DealsCount);
+
+            // A reset zeroes every total.
+            statistic.Reset();
+            Assert.Equal((0, 0m, 0m, 0m, 0m), (statistic.DealsCount, statistic.TotalVolume, statistic.TotalPnl, statistic.Commission, statistic.Turnover));
         }
         finally
         {
