@@ -42,8 +42,7 @@ internal class StartStopCommand : ExNotifyBase, ICommand
 
 	public void Execute(object? parameter)
 	{
-		// The field is set directly, so no property change is raised for IsRunning.
-		isRunning = !isRunning;
+		IsRunning = !isRunning;
 		// Requires SetInvalidateState to have been called first.
 		invalidateState!();
 

@@ -214,11 +214,15 @@ public class TradingBotsTests
         Assert.Equal(40, copied.GridStepBuy);
         Assert.True(File.Exists(copied.FileName));
 
-        // A running bot can't be removed.
+        // A running bot can't be removed; the start/stop button hears each change of state.
+        var startStop = (StartStopCommand)row.BotStartStopCommand;
+        var running = new List<bool>();
+        startStop.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(StartStopCommand.IsRunning)) running.Add(startStop.IsRunning); };
         row.BotStartStopCommand.Execute(null);
         Assert.False(row.BotSettingsRemoveCommand.CanExecute(null));
         SimExchange.Eventually(() => Assert.Equal(2, Active(bot).Length));
         row.BotStartStopCommand.Execute(null);
+        Assert.Equal(new[] { true, false }, running);
         Cleanup(bot);
 
         row.BotSettingsRemoveCommand.Execute(null);
