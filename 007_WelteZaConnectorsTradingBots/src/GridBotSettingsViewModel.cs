@@ -268,9 +268,6 @@ namespace WelteZa.Connectors.TradingBots
         /// </summary>
         void Check()
         {
-            OnPropertyChanged(nameof(GridStepBuyIncrement));
-            OnPropertyChanged(nameof(GridStepSellIncrement));
-
             // In symmetrical mode the sell quantity and step are overwritten with the buy values.
             // Edits on the sell side are lost on the next change.
             if (isGridSymmetrical)
@@ -280,6 +277,9 @@ namespace WelteZa.Connectors.TradingBots
                 OnPropertyChanged(nameof(GridQuantitySell));
                 OnPropertyChanged(nameof(GridStepSell));
             }
+
+            OnPropertyChanged(nameof(GridStepBuyIncrement));
+            OnPropertyChanged(nameof(GridStepSellIncrement));
 
             // A differing InitPrice counts as a change only for a fixed price. With a market price
             // the timer keeps rewriting it, and that alone must not enable Apply.
