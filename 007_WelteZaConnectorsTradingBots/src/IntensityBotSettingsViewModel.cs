@@ -153,10 +153,6 @@ namespace WelteZa.Connectors.TradingBots
             return this;
         }
 
-        /// <summary>
-        /// Only these fields go back to the model. The stop prices are not written, even though
-        /// edits to them set IsChanged.
-        /// </summary>
         internal void ApplyChanges()
         {
             model.DisplayIndex = displayIndex;
@@ -165,6 +161,8 @@ namespace WelteZa.Connectors.TradingBots
             model.Commission = commissionRate;
             model.GridQuantity = gridQuantity;
             model.GridStep = gridStep;
+            model.HighestStopPrice = highestStopPrice;
+            model.LowestStopPrice = lowestStopPrice;
             IsChanged = false;
         }
 
