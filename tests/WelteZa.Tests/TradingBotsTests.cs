@@ -40,6 +40,10 @@ public class TradingBotsTests
         var bot = NewBot();
         bot.HighestStopPrice = 30003m;
         var service = bot.GetService();
+        // The first report of a manual order stops the bot before the bot's own handler gets it,
+        // as a report in flight at Stop does.
+        var stops = 0;
+        using var stopper = Futures.GetUserOrders().Changed(x => { if (x.ClientOrderId == "manual" && stops++ == 0) service.Stop(); });
         try
         {
             service.Start();
@@ -51,12 +55,18 @@ public class TradingBotsTests
             SimExchange.Eventually(() => Assert.Equal(new[] { (OrderSide.Buy, 29992.6m), (OrderSide.Buy, 29995.1m), (OrderSide.Sell, 30000.1m), (OrderSide.Sell, 30002.6m) }, Active(bot)));
             Assert.Equal(0.001m, Futures.GetUserPosition().Amount);
 
-            service.Stop();
+            Futures.OrderCreateLimit(OrderSide.Buy, 29000m, 0.001m, "manual").OrderInit();
             SimExchange.Eventually(() => Assert.Empty(Active(bot)));
             Assert.Equal(0.001m, Futures.GetUserPosition().Amount);
+
+            // The bot cancels only its own orders: a later manual order is reported after the
+            // first one, which is still active.
+            Futures.OrderCreateLimit(OrderSide.Buy, 29000m, 0.001m, "manual").OrderInit();
+            SimExchange.Eventually(() => Assert.Equal(2, Futures.GetUserOrders().Orders.Count(x => x.ClientOrderId == "manual" && x.IsOrderActive())));
         }
         finally
         {
+            Futures.GetUserOrders().Orders.Where(x => x.ClientOrderId == "manual").OrdersClose();
             Cleanup(bot);
         }
     }
@@ -164,13 +174,19 @@ public class TradingBotsTests
             Assert.Equal((29.9976m + 30.0001m) * 0.0002m, statistic.Commission);
             Assert.True(statistic.LastStartTime > 0);
 
+            bot.AlwaysInPosition = false;
             TradingBotsManager.Save(bot);
             statistic.FileSave();
             var loaded = new GridBotSettings();
             Assert.True(loaded.LoadFile(bot.FileName!));
             Assert.Equal(bot.StrategyId, loaded.StrategyId);
+            Assert.False(loaded.AlwaysInPosition);
             Assert.Equal(0.0025m, loaded.Statistic.TotalPnl);
             Assert.Equal(2, loaded.Statistic.DealsCount);
+
+            // A reset zeroes every total.
+            statistic.Reset();
+            Assert.Equal((0, 0m, 0m, 0m, 0m), (statistic.DealsCount, statistic.TotalVolume, statistic.TotalPnl, statistic.Commission, statistic.Turnover));
         }
         finally
         {
@@ -198,11 +214,15 @@ public class TradingBotsTests
         Assert.Equal(40, copied.GridStepBuy);
         Assert.True(File.Exists(copied.FileName));
 
-        // A running bot can't be removed.
+        // A running bot can't be removed; the start/stop button hears each change of state.
+        var startStop = (StartStopCommand)row.BotStartStopCommand;
+        var running = new List<bool>();
+        startStop.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(StartStopCommand.IsRunning)) running.Add(startStop.IsRunning); };
         row.BotStartStopCommand.Execute(null);
         Assert.False(row.BotSettingsRemoveCommand.CanExecute(null));
         SimExchange.Eventually(() => Assert.Equal(2, Active(bot).Length));
         row.BotStartStopCommand.Execute(null);
+        Assert.Equal(new[] { true, false }, running);
         Cleanup(bot);
 
         row.BotSettingsRemoveCommand.Execute(null);
