@@ -81,7 +81,7 @@ namespace WelteZa.ToastNotifications
     {
         /// <summary>
         /// These map lookups throw KeyNotFoundException for any side, status or type not listed.
-        /// OrderStatusesMap has no entry for any status other than the six shown.
+        /// OrderStatusesMap has no entry for any status other than the seven shown.
         /// </summary>
         private static readonly Dictionary<OrderSide, ILocalizationKey> OrderSidesMap = new()
         {
@@ -95,7 +95,8 @@ namespace WelteZa.ToastNotifications
             { OrderStatus.Filled, ToastNotificationsKeys.FilledKey },
             { OrderStatus.Canceled, ToastNotificationsKeys.CanceledKey },
             { OrderStatus.Expired, ToastNotificationsKeys.ExpiredKey },
-            { OrderStatus.Rejected, ToastNotificationsKeys.RejectedKey }
+            { OrderStatus.Rejected, ToastNotificationsKeys.RejectedKey },
+            { OrderStatus.Triggered, ToastNotificationsKeys.TriggeredKey }
         };
         private static readonly Dictionary<OrderType, ILocalizationKey> OrderTypesMap = new()
         {

@@ -110,6 +110,7 @@ public class ToastNotificationsTests
         Assert.Equal("[C] StopLimitKey SellKey\n@100 QuantityKey 10 BTCUSDT ExpiredKey TriggerKey @90", Order(OrderType.StopLimit, OrderStatus.Expired).CreateToastMessage("C"));
         Assert.Equal("[C] TakeProfitKey SellKey BTCUSDT RejectedKey TriggerKey @90", Order(OrderType.TakeProfit, OrderStatus.Rejected).CreateToastMessage("C"));
         Assert.Equal("[C] StopLossKey SellKey BTCUSDT NewKey TriggerKey @90", Order(OrderType.StopLoss, OrderStatus.New).CreateToastMessage("C"));
+        Assert.Equal("[C] StopMarketKey SellKey\nQuantityKey 10 BTCUSDT TriggeredKey TriggerKey @90", Order(OrderType.StopMarket, OrderStatus.Triggered).CreateToastMessage("C"));
 
         Assert.Equal(ToastLevel.Info, new CommonServiceMessage().GetLevel());
         Assert.Equal(ToastLevel.Warning, new CommonServiceMessage { Code = 401 }.GetLevel());

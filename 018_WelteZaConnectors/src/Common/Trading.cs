@@ -27,7 +27,8 @@ namespace WelteZa.Connectors.Common
 		OnClosing,
 		Canceled,
 		Expired,
-		Rejected
+		Rejected,
+		Triggered
 	}
 
 	public enum PositionSide
