@@ -66,9 +66,9 @@ namespace WelteZa.Components.PnlWidget
 			{
 				if(value != model.BaseActive)
 				{
-					// The value is clamped to the minimum and then rounded up to the step, so a
-					// stored lot is never below MinBaseActive.
-					model.BaseActive = lotWidgetCalService.RoundBaseActive(Math.Max(value, minBaseActive), security.Quantity.Increment);
+					// The value is clamped to the minimum and maximum and then rounded up to the step,
+					// so a stored lot is never below MinBaseActive.
+					model.BaseActive = lotWidgetCalService.RoundBaseActive(Math.Min(Math.Max(value, minBaseActive), MaxBaseActive), security.Quantity.Increment);
 					// Mirrors the model value so ModelChangedHandler does not react to this row's
 					// own save.
 					SetProperty(ref baseActive, model.BaseActive);

@@ -159,10 +159,9 @@ namespace WelteZa.Components.PnlWidget
                 if (value != null)
                     value.IsActive = true;
 
-                // Subscribers hear only about a real change; reselecting the same row is silent.
-                // Setting null also raises the event, and selectedOrderVolumeRow is then null when
-                // read.
-                if (SetProperty(ref selectedOrderVolumeRow, value))
+                // Subscribers hear only about a real change to a row; reselecting the same row and
+                // setting null are silent.
+                if (SetProperty(ref selectedOrderVolumeRow, value) && value != null)
                     actionSelectedLot.Invoke(selectedOrderVolumeRow.BaseActive);
             }
         }

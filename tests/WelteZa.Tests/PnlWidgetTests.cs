@@ -203,6 +203,9 @@ public class PnlWidgetTests
         Assert.Equal(6m, widget.OrderVolumeRows[0].QuoteActive);
 
         widget.OrderVolumeRows[2].BaseActive = 0.005m;
+        widget.OrderVolumeRows[1].BaseActive = 1000;
+        Assert.Equal(100, widget.OrderVolumeRows[1].BaseActive);
+        widget.SelectedOrderVolumeRow = null!;
         widget.SetByIndex(2);
 
         using var second = new LotWidgetViewModel();
