@@ -47,7 +47,7 @@ namespace WelteZa.Components.PnlWidget
 				return 0;
 			}
 
-			return quoteActive / marketLotData.Price * 100 / (marketLotData.BaseDeposit * marketLotData.Leverage);
+			return quoteActive / marketLotData.Price * 100 / marketLotData.BaseDeposit;
 		}
 
 		/// <summary>

@@ -45,9 +45,9 @@ namespace WelteZa.Components.PnlWidget
 				return 0;
 			}
 
-			// Example: a margin of 20 against a deposit of 200 at leverage 10 gives 20 * 100 /
-			// 2000 = 1%.
-			return quoteActive * 100 / (marketLotData.QuoteDeposit * marketLotData.Leverage);
+			// The quote is already the margin. Example: a margin of 20 against a deposit of 200
+			// gives 20 * 100 / 200 = 10%.
+			return quoteActive * 100 / marketLotData.QuoteDeposit;
 		}
 
 		public decimal DepositToBase(decimal depositPercentage, LotMarketData marketLotData, DepositOption depositOption)

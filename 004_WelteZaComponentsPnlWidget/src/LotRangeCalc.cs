@@ -22,9 +22,9 @@ namespace WelteZa.Components.PnlWidget
 			switch (instrument.MarketKey.Exchange)
 			{
 				case ExchangeType.SpotSmartX:
-					// For spot, the maximum buy is the raw quote balance and the maximum sell is
-					// the base balance, neither converted nor rounded.
-					return new MaxLot(marketData.QuoteDeposit, marketData.BaseDeposit);
+					// For spot, the maximum buy is the quote balance converted to base at the mid
+					// price and rounded toward zero; the maximum sell is the base balance.
+					return new MaxLot(Math.Round(marketData.QuoteDeposit / marketData.Price, security.Quantity.Accuracy, MidpointRounding.ToZero), marketData.BaseDeposit);
 
 				case ExchangeType.FuturesSmartX:
 					{

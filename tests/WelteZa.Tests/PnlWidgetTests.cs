@@ -119,6 +119,7 @@ public class PnlWidgetTests
         Assert.Equal(10, calc.BaseToDeposit(2, Data(), DepositOption.DepositAsQuoteActive));
         Assert.Equal(2, calc.DepositToBase(10, Data(), DepositOption.DepositAsQuoteActive));
         Assert.Equal(200, calc.DepositToQuote(10, Data(), DepositOption.DepositAsQuoteActive));
+        Assert.Equal(10, calc.QuoteToDeposit(20, Data(), DepositOption.DepositAsQuoteActive));
 
         var noLeverage = Data();
         noLeverage.Leverage = 0;
@@ -134,6 +135,7 @@ public class PnlWidgetTests
         Assert.Equal(5, calc.QuoteToBase(5, Data()));
         Assert.Equal(2.5m, calc.BaseToDeposit(5, Data(), DepositOption.DepositAsBaseActive));
         Assert.Equal(5, calc.DepositToBase(2.5m, Data(), DepositOption.DepositAsBaseActive));
+        Assert.Equal(2.5m, calc.QuoteToDeposit(5, Data(), DepositOption.DepositAsBaseActive));
 
         var noContract = Data();
         noContract.ContractSize = 0;
@@ -176,7 +178,7 @@ public class PnlWidgetTests
         var security = futures.GetSecurity();
 
         var spotMax = LotRangeCalc.CalcMax(Data(), spot.GetSecurity(), spot);
-        Assert.Equal((200m, 2m), (spotMax.MaxBuy, spotMax.MaxSell));
+        Assert.Equal((2m, 2m), (spotMax.MaxBuy, spotMax.MaxSell));
         var futuresMax = LotRangeCalc.CalcMax(Data(), security, futures);
         Assert.Equal((19.890m, 20.020m), (futuresMax.MaxBuy, futuresMax.MaxSell));
         var coinMax = LotRangeCalc.CalcMax(Data(), coinM.GetSecurity(), coinM);
