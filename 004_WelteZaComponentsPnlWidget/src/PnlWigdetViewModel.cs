@@ -139,6 +139,12 @@ namespace WelteZa.Components.PnlWidget
         {
             base.OnInstrumentChanged(instrumentKey);
 
+            // Drops the previous instrument's position; zeros show until this one's arrives.
+            currentPosition = null;
+            PositionAmount = 0;
+            PositionSide = PositionSide.None;
+            SetStatus(0, 0, true);
+
             LotWidget.SetInstrumentKey(instrumentKey);
 
             var security = instrumentKey.GetSecurity();

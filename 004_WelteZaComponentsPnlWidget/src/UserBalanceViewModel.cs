@@ -82,6 +82,10 @@ namespace WelteZa.Components.PnlWidget
 
             QuoteActiveEnabled = modes == SecurityBalanceMode.QuoteActive || modes == SecurityBalanceMode.Both;
             QuoteActive = security.QuoteActive;
+
+            // The previous instrument's balances are not shown under the new asset names.
+            BaseActiveBalance = LanguagePnlWidgetKeys.NotAvailableKey.Localize();
+            QuoteActiveBalance = LanguagePnlWidgetKeys.NotAvailableKey.Localize();
         }
 
         protected override IDisposable Subscribe()

@@ -245,6 +245,12 @@ public class PnlWidgetTests
             SimExchange.Eventually(() => Assert.Equal("-30.000", pnl.PnlAbsoluteText));
             Assert.Equal("-10.00%", pnl.PnlPercentageText);
             Assert.False(pnl.IsPnlPositive);
+
+            // Another instrument, with no position reported for it, shows none.
+            tab.SetInstrumentKey(SimExchange.Key(ExchangeType.FuturesSmartX, "BTCUSDT", SimExchange.NoKeys));
+            SimExchange.Eventually(() => Assert.Equal((PositionSide.None, 0m, "0.000"), (pnl.PositionSide, pnl.PositionAmount, pnl.PnlAbsoluteText)));
+            tab.SetInstrumentKey(key);
+            SimExchange.Eventually(() => Assert.Equal("-30.000", pnl.PnlAbsoluteText));
         }
         finally
         {
