@@ -139,6 +139,12 @@ namespace WelteZa.Common.ExceptionHandler
                     {
                         CopyLogs(exceptionLogCopyPath);
                     }
+                    catch (Exception e)
+                    {
+                        // A failed copy, such as a locked log file, is logged and the dialog still
+                        // shows; it must not end the process from this thread.
+                        logger.Error(e.ToString());
+                    }
                     finally
                     {
                         // In a finally block, so the dialog appears even when copying the logs
