@@ -22,6 +22,7 @@ namespace WelteZa.Common.ExceptionHandler
         private readonly Thread viewerThread;
         private readonly ILog logger = LogFactory.GetLogger<ExceptionHandlerService>();
         private readonly List<Predicate<Exception>> predicates = new List<Predicate<Exception>>();
+        private readonly object handleLock = new object();
         private ExceptionHandlerManager exceptionHandlerManager;
         private bool isRunning;
         private string message = string.Empty;
@@ -100,13 +101,18 @@ namespace WelteZa.Common.ExceptionHandler
             // A dialog is shown only when the viewer is blocked waiting and idle. Exceptions
             // arriving while a dialog is open show no dialog. Exceptions from ProcessException are
             // neither logged nor filtered.
-            if (viewerThread.ThreadState.HasFlag(ThreadState.WaitSleepJoin) && !isRunning)
+            // The lock and isRunning keep an exception on another thread from overwriting the text.
+            lock (handleLock)
             {
-                // The fields are written before Set so the woken thread reads this exception's
-                // text.
-                this.message = message;
-                this.ex = ex;
-                ExceptionResetEvent.Set();
+                if (viewerThread.ThreadState.HasFlag(ThreadState.WaitSleepJoin) && !isRunning)
+                {
+                    isRunning = true;
+                    // The fields are written before Set so the woken thread reads this exception's
+                    // text.
+                    this.message = message;
+                    this.ex = ex;
+                    ExceptionResetEvent.Set();
+                }
             }
         }
 
