@@ -119,6 +119,7 @@ public class PnlWidgetTests
         Assert.Equal(10, calc.BaseToDeposit(2, Data(), DepositOption.DepositAsQuoteActive));
         Assert.Equal(2, calc.DepositToBase(10, Data(), DepositOption.DepositAsQuoteActive));
         Assert.Equal(200, calc.DepositToQuote(10, Data(), DepositOption.DepositAsQuoteActive));
+        Assert.Equal(10, calc.QuoteToDeposit(20, Data(), DepositOption.DepositAsQuoteActive));
 
         var noLeverage = Data();
         noLeverage.Leverage = 0;
@@ -134,6 +135,7 @@ public class PnlWidgetTests
         Assert.Equal(5, calc.QuoteToBase(5, Data()));
         Assert.Equal(2.5m, calc.BaseToDeposit(5, Data(), DepositOption.DepositAsBaseActive));
         Assert.Equal(5, calc.DepositToBase(2.5m, Data(), DepositOption.DepositAsBaseActive));
+        Assert.Equal(2.5m, calc.QuoteToDeposit(5, Data(), DepositOption.DepositAsBaseActive));
 
         var noContract = Data();
         noContract.ContractSize = 0;
@@ -176,7 +178,7 @@ public class PnlWidgetTests
         var security = futures.GetSecurity();
 
         var spotMax = LotRangeCalc.CalcMax(Data(), spot.GetSecurity(), spot);
-        Assert.Equal((200m, 2m), (spotMax.MaxBuy, spotMax.MaxSell));
+        Assert.Equal((2m, 2m), (spotMax.MaxBuy, spotMax.MaxSell));
         var futuresMax = LotRangeCalc.CalcMax(Data(), security, futures);
         Assert.Equal((19.890m, 20.020m), (futuresMax.MaxBuy, futuresMax.MaxSell));
         var coinMax = LotRangeCalc.CalcMax(Data(), coinM.GetSecurity(), coinM);
@@ -203,6 +205,9 @@ public class PnlWidgetTests
         Assert.Equal(6m, widget.OrderVolumeRows[0].QuoteActive);
 
         widget.OrderVolumeRows[2].BaseActive = 0.005m;
+        widget.OrderVolumeRows[1].BaseActive = 1000;
+        Assert.Equal(100, widget.OrderVolumeRows[1].BaseActive);
+        widget.SelectedOrderVolumeRow = null!;
         widget.SetByIndex(2);
 
         using var second = new LotWidgetViewModel();
@@ -240,6 +245,12 @@ public class PnlWidgetTests
             SimExchange.Eventually(() => Assert.Equal("-30.000", pnl.PnlAbsoluteText));
             Assert.Equal("-10.00%", pnl.PnlPercentageText);
             Assert.False(pnl.IsPnlPositive);
+
+            // Another instrument, with no position reported for it, shows none.
+            tab.SetInstrumentKey(SimExchange.Key(ExchangeType.FuturesSmartX, "BTCUSDT", SimExchange.NoKeys));
+            SimExchange.Eventually(() => Assert.Equal((PositionSide.None, 0m, "0.000"), (pnl.PositionSide, pnl.PositionAmount, pnl.PnlAbsoluteText)));
+            tab.SetInstrumentKey(key);
+            SimExchange.Eventually(() => Assert.Equal("-30.000", pnl.PnlAbsoluteText));
         }
         finally
         {
