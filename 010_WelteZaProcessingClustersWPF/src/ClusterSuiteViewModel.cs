@@ -76,9 +76,15 @@ namespace WelteZa.Processing.Clusters.WPF
 		public void SetBasis(ClusterBasis basisType, decimal basisValue)
 		{
 			updater.EnterLock();
-			var basis = ClusterBasisFactory.Create(basisType, basisValue);
-			model.SetBasis(basis);
-			updater.ExitLock();
+			try
+			{
+				var basis = ClusterBasisFactory.Create(basisType, basisValue);
+				model.SetBasis(basis);
+			}
+			finally
+			{
+				updater.ExitLock();
+			}
 		}
 
 		internal IClusterUpdater Updater => updater;

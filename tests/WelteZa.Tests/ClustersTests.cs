@@ -41,6 +41,12 @@ public class ClustersTests
         using var suite = new ClusterSuiteViewModel { TrackRange = ladder };
         suite.SetSettings(new CommonSettings());
         suite.SetBasis(ClusterBasis.Ticks, 3);
+
+        // A rejected basis keeps the one set and leaves the chart's lock free for the next caller.
+        Assert.Throws<ClusterException>(() => suite.SetBasis(ClusterBasis.Volume, 0));
+        var other = new Thread(() => suite.SetBasis(ClusterBasis.Ticks, 3)) { IsBackground = true };
+        other.Start();
+        Assert.True(other.Join(TimeSpan.FromSeconds(5)));
         suite.SetInstrumentKey(key);
         var ticks = new List<ITick>();
         using (exchange.SubscribeAggTrades(key, ticks.Add))
