@@ -127,11 +127,10 @@
                       target.ScaleFormat = delta == 0 ? ScaleFormat.Neutral : (
                           delta > 0 ? ScaleFormat.Buy : ScaleFormat.Sell
                       );
-                      // In Cluster mode the total is the cluster's signed net delta.
-                      // PercentOfTotal takes the absolute value of the ratio and caps it at 1, so
-                      // a level can show a full bar when buys and sells nearly cancel across the
-                      // cluster.
-                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.MaxVolumeDelta, cluster.Volumes.DeltaVolume).PercentOfTotal(deltaAbs);
+                      // In Cluster mode the total is the cluster's volume, which no level's
+                      // absolute delta can pass, as the net delta can when buys and sells nearly
+                      // cancel.
+                      target.ScaleFactor = settings.GetHistogramTotal(clusterLevels.MaxVolumeDelta, cluster.Volumes.Total).PercentOfTotal(deltaAbs);
                       break;
                   }
 
@@ -358,7 +357,7 @@
                   case ClusterFillOptionType.VolumeDelta:
                   {
                       var deltaAbs = Math.Abs(level.Volumes.DeltaVolume);
-                      return source.GetHistogramTotal(clusterLevels.MaxVolumeDelta, cluster.Volumes.DeltaVolume).PercentOfTotal(deltaAbs);
+                      return source.GetHistogramTotal(clusterLevels.MaxVolumeDelta, cluster.Volumes.Total).PercentOfTotal(deltaAbs);
                   }
 
                   case ClusterFillOptionType.VolumeBuy:

@@ -173,7 +173,8 @@ public class ClustersTests
         Assert.Equal(0.31f, Factor(ClusterFillOptionType.Volume, HistogramType.ClusterMax, low, cluster));
         Assert.Equal(1f, Factor(ClusterFillOptionType.Volume, HistogramType.CustomMax, low, cluster, custom: 1));
         Assert.Equal(0f, Factor(ClusterFillOptionType.Volume, HistogramType.None, low, cluster));
-        Assert.Equal(0.44f, Factor(ClusterFillOptionType.VolumeDelta, HistogramType.ClusterMax, mid, cluster));
+        // A level's delta is scaled against the cluster's volume, not its net delta: 2 of 6.5.
+        Assert.Equal(0.31f, Factor(ClusterFillOptionType.VolumeDelta, HistogramType.ClusterMax, mid, cluster));
 
         // The price column fills the open-to-close body in the cluster's direction.
         var price = new ClusterFillOptionValueSettings { Type = ClusterFillOptionType.Price };
