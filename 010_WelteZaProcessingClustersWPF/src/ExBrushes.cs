@@ -95,8 +95,8 @@ namespace WelteZa.Processing.Clusters.WPF
 
 		static ExBrushes()
 		{
-			Instance = new ExBrushes();
 			DefaultStyleKeyProperty.OverrideMetadata(typeof(ExBrushes), new FrameworkPropertyMetadata(typeof(ExBrushes)));
+			Instance = new ExBrushes();
 		}
 
 		/// <summary>
