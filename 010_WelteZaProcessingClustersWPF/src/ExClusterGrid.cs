@@ -67,6 +67,11 @@ namespace WelteZa.Processing.Clusters.WPF
                 // skips rendering.
                 FieldHelper.SetValue(ref levelsCount, ((IReadOnlyCollection<decimal>)tracker).Count, InvalidateVisual);
             }
+            else
+            {
+                // Without a tracker there is nothing to walk, so drawing is skipped.
+                FieldHelper.SetValue(ref levelsCount, 0, InvalidateVisual);
+            }
         }
 
         internal void UpdateSettings(ClusterCommonSettings settings)
