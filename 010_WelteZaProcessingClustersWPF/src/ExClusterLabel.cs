@@ -61,7 +61,15 @@ namespace WelteZa.Processing.Clusters.WPF
         internal string Label
         {
             get => this.label;
-            set => FieldHelper.SetValue(ref this.label, value, InvalidateVisual);
+            set
+            {
+                // A new caption changes the combined width even when the value stays the same.
+                if (!FieldHelper.SetValue(ref this.label, value, InvalidateVisual))
+                    return;
+
+                this.textWidth = (int)Drawer.GetTextWidth(this.label) + ValueInterval + (int)Drawer.GetTextWidth(this.text);
+                if (this.textWidth > DesiredSize.Width && DesiredSize.Width < RenderSize.Width) ((ExClusterLabelsPanel) VisualParent).InvalidateAll();
+            }
         }
 
         #endregion //property: Label

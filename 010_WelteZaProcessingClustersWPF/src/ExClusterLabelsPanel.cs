@@ -129,9 +129,9 @@ namespace WelteZa.Processing.Clusters.WPF
         private void SyncLabels(List<ExClusterLabel> list, ClusterLabelType[] values)
         {
             var len = values.Length;
-            // Measure and redraw are requested only when labels are added; removing them needs no
-            // new layout here.
-            if (list.Count < len)
+            // Measure and redraw are requested whenever labels are added or removed, since the
+            // header and footer blocks follow the label counts.
+            if (list.Count != len)
             {
                 this.InvalidateMeasure();
                 this.InvalidateVisual();
