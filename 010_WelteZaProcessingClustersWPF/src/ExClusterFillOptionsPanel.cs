@@ -76,9 +76,8 @@ namespace WelteZa.Processing.Clusters.WPF
             {
                 var panel = this[i];
 
-                // Per-column bars are turned off whenever the setting asks for a single histogram,
-                // even if no override exists.
-                panel.HistogramEnabled = !settings.ShowSingleHistogram;
+                // Per-column bars are turned off only while a single histogram is drawn.
+                panel.HistogramEnabled = !showSingleHistogram;
                 panel.UpdateSettings(style);
 
                 i++;

@@ -59,15 +59,15 @@ namespace WelteZa.Processing.Clusters.WPF
                 var rectangle = new Rect(new Point(0, 0), target.RenderSize);
                 dc.DrawRectangle(ExClustersDrawers.TextBackground, ExClustersDrawers.PanesBorderPen, rectangle);
 
-                // The text rectangle is shifted by the margin; the fit check below compares text
-                // plus both margins against this width.
+                // The text rectangle is the footer less its margins; the fit check below compares
+                // the text against this width.
                 rectangle.Y += Margin.Top;
                 rectangle.X += Margin.Left;
-                rectangle.Width += Margin.Right;
+                rectangle.Width -= Margin.Left + Margin.Right;
 
                 // Text that does not fit is replaced whole by an ellipsis instead of being
                 // clipped.
-                if (Drawer.GetTextWidth(text) + Margin.Left + Margin.Right > rectangle.Width)
+                if (Drawer.GetTextWidth(text) > rectangle.Width)
                 {
                     text = "...";
                 }

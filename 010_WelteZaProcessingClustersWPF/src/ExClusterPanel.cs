@@ -129,8 +129,9 @@ class ExClusterPanel : ExPanelBase<ExCluster>
             return;
         }
 
-        // Offset stops at the oldest cluster, one below the count from the last load.
-        if (this.viewOffset == this.lastClustersCount - 1)
+        // Offset stops at the oldest cluster, one below the count from the last load, or at 0
+        // before any cluster is loaded.
+        if (this.viewOffset >= this.lastClustersCount - 1)
             return;
 
         this.viewOffset++;
