@@ -525,6 +525,7 @@ namespace WelteZa.Processing.Clusters.Settings.WPF
             values.Clear();
 
             showSingleHistogram = model.ShowSingleHistogram;
+            showLevelPrices = false;
 
             // Price entries never become rows. Finding one only turns on ShowLevelPrices.
             model.AvailableValues.ForEach(x =>

@@ -97,6 +97,7 @@ public class ClustersFillOptionsValueViewModel : ExNotifyBase
         customHistogramMax = settings.CustomHistogramMax;
 
         OnPropertyChanged(nameof(Type));
+        OnPropertyChanged(nameof(DisplayIndex));
         OnPropertyChanged(nameof(IsActive));
         OnPropertyChanged(nameof(HistogramType));
         OnPropertyChanged(nameof(CustomHistogramMax));
