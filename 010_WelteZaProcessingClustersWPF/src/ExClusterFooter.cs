@@ -59,11 +59,11 @@ namespace WelteZa.Processing.Clusters.WPF
                 var rectangle = new Rect(new Point(0, 0), target.RenderSize);
                 dc.DrawRectangle(ExClustersDrawers.TextBackground, ExClustersDrawers.PanesBorderPen, rectangle);
 
-                // The text rectangle is the footer less its margins; the fit check below compares
-                // the text against this width.
+                // The text rectangle is the footer less its margins, never below zero; the fit
+                // check below compares the text against this width.
                 rectangle.Y += Margin.Top;
                 rectangle.X += Margin.Left;
-                rectangle.Width -= Margin.Left + Margin.Right;
+                rectangle.Width = Math.Max(0, rectangle.Width - Margin.Left - Margin.Right);
 
                 // Text that does not fit is replaced whole by an ellipsis instead of being
                 // clipped.
