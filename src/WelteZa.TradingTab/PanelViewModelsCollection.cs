@@ -138,7 +138,7 @@ namespace WelteZa.TradingTab
             // At exactly two the filler is kept, and zero panels are left alone.
             if (panels.Count == 1)
             {
-                AddNewPanel(tradingTabState, new FakePanelViewModel(), "Fake");
+                AddNewPanel(tradingTabState, new FakePanelViewModel(), FakePanelViewModel.PanelType);
             }
             else if (panels.Count > 2)
             {

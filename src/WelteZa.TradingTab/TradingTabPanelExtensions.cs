@@ -22,28 +22,28 @@ internal static class TradingTabPanelExtensions
                 panel = new CandleChartPanelViewModel();
                 break;
 
-            case "Clusters":
+            case ClustersPanelViewModel.PanelType:
                 panel = new ClustersPanelViewModel();
                 break;
 
             // All four module type strings restore to the same panel class; the specific module
             // comes from the view model set later.
-            case "DomModulesAx":
-            case "DomModuleAIx":
-            case "DomModulesTx":
-            case "DomModulesIx":
+            case DomModulesPanelViewModel.PanelTypeAx:
+            case DomModulesPanelViewModel.PanelTypeAIx:
+            case DomModulesPanelViewModel.PanelTypeTx:
+            case DomModulesPanelViewModel.PanelTypeIx:
                 panel = new DomModulesPanelViewModel();
                 break;
 
-            case "DOM":
+            case DomPanelViewModel.PanelType:
                 panel = new DomPanelViewModel();
                 break;
 
-            case "Trades":
+            case TradesPanelViewModel.PanelType:
                 panel = new TradesPanelViewModel();
                 break;
 
-            case "Fake":
+            case FakePanelViewModel.PanelType:
                 panel = new FakePanelViewModel();
                 break;
         }
@@ -68,7 +68,7 @@ internal static class TradingTabPanelExtensions
         else if (model is ClusterSuiteViewModel)
         {
             panel = new ClustersPanelViewModel();
-            panelType = "Clusters";
+            panelType = ClustersPanelViewModel.PanelType;
         }
         else if (model is DomModuleViewModel module)
         {
@@ -81,12 +81,12 @@ internal static class TradingTabPanelExtensions
             {
                 MinWidth = 200,
             };
-            panelType = "DOM";
+            panelType = DomPanelViewModel.PanelType;
         }
         else if (model is TradesViewModel)
         {
             panel = new TradesPanelViewModel();
-            panelType = "Trades";
+            panelType = TradesPanelViewModel.PanelType;
         }
 
         // Any model type not listed above leaves panel null, and this line then throws a
