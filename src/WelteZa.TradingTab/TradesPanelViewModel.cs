@@ -60,8 +60,7 @@ internal class TradesPanelViewModel : PanelViewModel, IHasTrackRange, IHasMultip
     {
         AttachDispose(tradesViewModel = (TradesViewModel)viewModel);
         GeneralSettingsChanged(GeneralSettings);
-        // The notification uses the panel type string rather than the Trades property name.
-        OnPropertyChanged(PanelType);
+        OnPropertyChanged(nameof(Trades));
 
         tradesControlBox.SetInstrumentKey(viewModel.InstrumentKey);
 
