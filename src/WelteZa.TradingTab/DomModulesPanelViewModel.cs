@@ -116,9 +116,9 @@ internal class DomModulesPanelViewModel : PanelViewModel, IHasTrackRange, IHasMu
         ArgumentNullException.ThrowIfNull(settings);
 
         // Stores the module settings section on first use so it exists before the view reads it.
-        var s = settings.GetOrCreate<DomModuleSettings>();
-        if (s.IsNew)
-            s.Save();
+        var moduleSettings = settings.GetOrCreate<DomModuleSettings>();
+        if (moduleSettings.IsNew)
+            moduleSettings.Save();
 
         domModuleViewModel.SetSettings(settings);
     }

@@ -27,7 +27,7 @@ namespace WelteZa.TradingTab
         {
             panels = new ExObservableList<PanelViewModel>();
             // Events are raised again with this collection as sender instead of the inner list.
-            panels.CollectionChanged += (obj, args) => CollectionChanged?.Invoke(this, args);
+            panels.CollectionChanged += (sender, args) => CollectionChanged?.Invoke(this, args);
             AttachDispose(updater = new PanelViewModelsUpdater(panels));
         }
 
