@@ -5,7 +5,7 @@ using WelteZa.UI.Kit;
 
 namespace WelteZa.UserTables;
 
-public partial class UserTablesManager : IUserTablesManager
+public class UserTablesManager : IUserTablesManager
 {
     private readonly ITradingTabManager tradingTabManager;
 
