@@ -1,4 +1,5 @@
 using WelteZa.Common;
+using WelteZa.Common.Services;
 using WelteZa.Connectors.Common;
 using WelteZa.UI.Kit;
 
@@ -68,7 +69,7 @@ namespace WelteZa.Connectors.Manager.WPF
 		private readonly DisposableAction<ConnectorStateViewModel> stateChanged = new DisposableAction<ConnectorStateViewModel>();
 		private readonly Action<Action> dispatch;
 		private IDisposable? subscription;
-		private WelteZa.Common.Services.CommonServiceState state;
+		private CommonServiceState state;
 		private bool isPrivate;
 
 		public ConnectorStateViewModel(Action<Action> dispatch)
@@ -76,7 +77,7 @@ namespace WelteZa.Connectors.Manager.WPF
 			this.dispatch = dispatch;
 		}
 
-		public WelteZa.Common.Services.CommonServiceState State
+		public CommonServiceState State
 		{
 			get => state;
 			private set => SetProperty(ref state, value);
@@ -99,7 +100,7 @@ namespace WelteZa.Connectors.Manager.WPF
 			else
 				dispatch(() =>
 				{
-					State = WelteZa.Common.Services.CommonServiceState.Disconnected;
+					State = CommonServiceState.Disconnected;
 					IsPrivate = false;
 					stateChanged.Invoke(this);
 				});
