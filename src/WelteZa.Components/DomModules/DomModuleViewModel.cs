@@ -1,5 +1,6 @@
 using WelteZa.Common;
 using WelteZa.Common.Settings;
+using WelteZa.Connectors.Common;
 using WelteZa.Connectors.Manager.WPF;
 
 namespace WelteZa.Components.DomModules;
@@ -119,7 +120,7 @@ public abstract class DomModuleViewModel : InstrumentViewModel, IHasSettings
         Dispatch(Refresh);
     }
 
-    protected override void OnInstrumentChanged(WelteZa.Connectors.Common.IInstrumentKey instrumentKey) => Replace(Array.Empty<KeyValuePair<decimal, decimal>>());
+    protected override void OnInstrumentChanged(IInstrumentKey instrumentKey) => Replace(Array.Empty<KeyValuePair<decimal, decimal>>());
 
     private void Refresh()
     {
