@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 
 namespace WelteZa.Common
@@ -14,7 +15,7 @@ namespace WelteZa.Common
 
         public static long GetNext() => Interlocked.Increment(ref current);
 
-        public static string GetNextString() => GetNext().ToString(System.Globalization.CultureInfo.InvariantCulture);
+        public static string GetNextString() => GetNext().ToString(CultureInfo.InvariantCulture);
     }
 
     public static class FieldHelper
