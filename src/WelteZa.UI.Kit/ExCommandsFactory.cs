@@ -8,11 +8,11 @@ namespace WelteZa.UI.Kit
     /// </summary>
     public static class ExCommandsFactory
     {
-        private static readonly ConditionalWeakTable<object, Dictionary<System.Type, object>> Commands = new();
+        private static readonly ConditionalWeakTable<object, Dictionary<Type, object>> Commands = new();
 
         public static T Get<T>(object key) where T : new()
         {
-            var commands = Commands.GetValue(key, _ => new Dictionary<System.Type, object>());
+            var commands = Commands.GetValue(key, _ => new Dictionary<Type, object>());
             lock (commands)
             {
                 if (!commands.TryGetValue(typeof(T), out var command))
