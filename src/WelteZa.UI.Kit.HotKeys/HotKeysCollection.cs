@@ -190,7 +190,7 @@ namespace WelteZa.UI.Kit.HotKeys
         /// </summary>
         private string Validation(HotKeyAction hotKeyAction, HotKeyViewModel hotKey, MouseButton mouseKeyType)
         {
-            var linched = HotKeyAction.None;
+            var clashingAction = HotKeyAction.None;
 
             // A fully empty combination (no key, no modifiers, no mouse button) is always
             // accepted, so clearing never produces an error.
@@ -232,19 +232,19 @@ namespace WelteZa.UI.Kit.HotKeys
             // Stops at the first row of another action whose combination has the same keyboard key
             // and either the same mouse button or none. For example, Ctrl+A on another row clashes
             // with Ctrl+A + LMB here. Rows of the same action never count.
-            foreach (var p in AllHotKeyActions)
+            foreach (var row in AllHotKeyActions)
             {
-                var key = p.PrimaryHotKey;
-                var key2 = p.SecondaryHotKey;
+                var primary = row.PrimaryHotKey;
+                var secondary = row.SecondaryHotKey;
 
-                if ((key.KeyboardKey.Equals(hotKey) && key.MouseButton.Equals(mouseKeyType))
-                    || (key2.KeyboardKey.Equals(hotKey) && key2.MouseButton.Equals(mouseKeyType))
-                    || (key.KeyboardKey.Equals(hotKey) && key.MouseButton.Equals(MouseButton.No) && !hotKey.IsEmpty)
-                    || (key2.KeyboardKey.Equals(hotKey) && key2.MouseButton.Equals(MouseButton.No) && !hotKey.IsEmpty))
+                if ((primary.KeyboardKey.Equals(hotKey) && primary.MouseButton.Equals(mouseKeyType))
+                    || (secondary.KeyboardKey.Equals(hotKey) && secondary.MouseButton.Equals(mouseKeyType))
+                    || (primary.KeyboardKey.Equals(hotKey) && primary.MouseButton.Equals(MouseButton.No) && !hotKey.IsEmpty)
+                    || (secondary.KeyboardKey.Equals(hotKey) && secondary.MouseButton.Equals(MouseButton.No) && !hotKey.IsEmpty))
                 {
-                    if (p.Action != hotKeyAction)
+                    if (row.Action != hotKeyAction)
                     {
-                        linched = p.Action;
+                        clashingAction = row.Action;
                         break;
                     }
                 }
@@ -268,11 +268,11 @@ namespace WelteZa.UI.Kit.HotKeys
 
             string strKey = ToString(hotKey, mouseKeyType);
 
-            LanguageExtension.TryLocalize(linched, out var translation);
+            LanguageExtension.TryLocalize(clashingAction, out var translation);
             
             // An example message is "Ctrl+A + LMB - " followed by the localized name of the
             // clashing action.
-            return linched == HotKeyAction.None ? string.Empty : $"{strKey} - {translation}";
+            return clashingAction == HotKeyAction.None ? string.Empty : $"{strKey} - {translation}";
         }
 
         /// <summary>
