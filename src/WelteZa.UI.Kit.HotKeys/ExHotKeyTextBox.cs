@@ -33,7 +33,7 @@ namespace WelteZa.UI.Kit.HotKeys
         /// </summary>
         private static void HotKeyPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((TextBox)(ExHotKeyTextBox)d).Text = e.NewValue?.ToString();
+            ((ExHotKeyTextBox)d).Text = e.NewValue?.ToString();
         }
 
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
