@@ -41,7 +41,7 @@ namespace WelteZa.UI.Kit.HotKeys
             // Every key is marked handled, so nothing is typed into the box.
             e.Handled = true;
 
-            var mod = Keyboard.Modifiers;
+            var modifiers = Keyboard.Modifiers;
             var key = e.Key;
             // While Alt is held, WPF reports Key.System and puts the real key in SystemKey.
             if (key == Key.System)
@@ -49,13 +49,13 @@ namespace WelteZa.UI.Kit.HotKeys
                 key = e.SystemKey;
             }
             // Only the bare keys clear. Ctrl+Delete and similar are captured as combinations.
-            if (mod == 0 && (key == Key.Delete || key == Key.Back || key == Key.Escape))
+            if (modifiers == ModifierKeys.None && (key == Key.Delete || key == Key.Back || key == Key.Escape))
             {
                 Hotkey = new HotKeyViewModel(); // Delete, Backspace or Escape clears the hot key
             }
             else
             {
-                Hotkey = new HotKeyViewModel(key.Convert(), mod);
+                Hotkey = new HotKeyViewModel(key.Convert(), modifiers);
             }
         }
     }
