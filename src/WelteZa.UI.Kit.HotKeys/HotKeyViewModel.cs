@@ -27,7 +27,7 @@ namespace WelteZa.UI.Kit.HotKeys
         /// <summary>
         /// Empty means no key and no modifiers.
         /// </summary>
-        public bool IsEmpty => Key == 0 && Modifiers == 0;
+        public bool IsEmpty => Key == Key.None && Modifiers == ModifierKeys.None;
         #endregion
 
         #region Public methods
@@ -53,7 +53,7 @@ namespace WelteZa.UI.Kit.HotKeys
             if (Modifiers.HasFlag(ModifierKeys.Shift)) sb.Append("Shift+");
             if (Modifiers.HasFlag(ModifierKeys.Alt)) sb.Append("Alt+");
             if (Modifiers.HasFlag(ModifierKeys.Windows)) sb.Append("Win+");
-            if (Key == 0) return sb.ToString().TrimEnd('+');
+            if (Key == Key.None) return sb.ToString().TrimEnd('+');
             return sb.Append(Key).ToString();
         }
         #endregion

@@ -195,7 +195,7 @@ namespace WelteZa.UI.Kit.HotKeys
             // A fully empty combination (no key, no modifiers, no mouse button) is always
             // accepted, so clearing never produces an error.
             if (hotKey is null && mouseKeyType == MouseButton.No ||
-                hotKey is { Modifiers: 0, Key: 0 } && mouseKeyType == MouseButton.No)
+                hotKey is { Modifiers: ModifierKeys.None, Key: Key.None } && mouseKeyType == MouseButton.No)
             {
                 return string.Empty;
             }
