@@ -36,16 +36,16 @@ namespace WelteZa.UI.Kit.HotKeys
             {
                 // Closing hides the window instead, so the same instance and view model survive. A
                 // close already cancelled elsewhere is left alone.
-                hotKeysWindow.Closing += (_, p) =>
+                hotKeysWindow.Closing += (_, e) =>
                 {
-                    if (p.Cancel)
+                    if (e.Cancel)
                     {
                         return;
                     }
 
                     if (hotKeysWindow.Visibility == Visibility.Visible)
                     {
-                        p.Cancel = true;
+                        e.Cancel = true;
                         hotKeysWindow.Hide();
                     }
                 };
