@@ -26,10 +26,12 @@ namespace WelteZa.UI.Kit.HotKeys
             HighlightCommand = new DelegateCommand<object>(args => HighlightCommandHandler(args));
             LostFocusCommand = new DelegateCommand<object>(args => LostFocusCommandHandler(args));
 
+            // Handlers are attached last, so the initial values raise no validation.
             PrimaryHotKey.PropertyChanged += OnHotKeyPropertyChanged;
             SecondaryHotKey.PropertyChanged += OnHotKeyPropertyChanged;
         }
 
+        #region Public properties
         public HotKeyAction Action => this.model.Action;
 
         public ILocalizationKey ActionNameKey => model.Action.AsLocalizationKey();
@@ -68,6 +70,7 @@ namespace WelteZa.UI.Kit.HotKeys
         public ICommand HighlightCommand { get; }
 
         public ICommand LostFocusCommand { get; }
+        #endregion
 
         public void Update()
         {
@@ -77,6 +80,7 @@ namespace WelteZa.UI.Kit.HotKeys
             OnPropertyChanged(nameof(this.PrimaryHotKey), nameof(this.SecondaryHotKey), nameof(this.ValidationError), nameof(this.HasChanges));
         }
 
+        #region Commands
         private void HandleClickResetHotKeyCommand(object args)
         {
             // Resets storage for this action only, then re-reads the row from the model.
@@ -104,7 +108,9 @@ namespace WelteZa.UI.Kit.HotKeys
         {
             IsHighlighted = false;
         }
+        #endregion
 
+        #region Handlers
         private void OnHotKeyPropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
             var propertyName = e.PropertyName;
@@ -124,6 +130,7 @@ namespace WelteZa.UI.Kit.HotKeys
                 }
             }
         }
+        #endregion
 
         /// <summary>
         /// Also sets each editor's IsDataValid flag as a side effect, so reading ValidationError
