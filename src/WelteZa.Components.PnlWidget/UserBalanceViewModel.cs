@@ -1,7 +1,6 @@
 using System;
 using WelteZa.Common;
 using WelteZa.Connectors.Common;
-using WelteZa.Connectors.Manager;
 using WelteZa.Connectors.Manager.WPF;
 using WelteZa.UI.Localization;
 
@@ -90,8 +89,7 @@ namespace WelteZa.Components.PnlWidget
 
         protected override IDisposable Subscribe()
         {
-            // Consumer is cast directly; if it is not an IMarketConsumer the cast throws.
-            return ((IMarketConsumer)Consumer).SubscribeAllUserBalances(UserBalancesHandler);
+            return Consumer.SubscribeAllUserBalances(UserBalancesHandler);
         }
 
         /// <summary>
