@@ -157,11 +157,11 @@ namespace WelteZa.Components.PnlWidget
         /// Positions for other instruments are not stored, but the current one is still recomputed
         /// on each update.
         /// </summary>
-        private void UserPositionsHandler(IUserPosition positions)
+        private void UserPositionsHandler(IUserPosition position)
         {
-            if (Equals(positions.Key, InstrumentKey))
+            if (Equals(position.Key, InstrumentKey))
             {
-                currentPosition = positions;
+                currentPosition = position;
 
                 PositionAmount = Math.Abs(currentPosition.Amount);
                 // Direction is shown only for a nonzero amount; a flat position shows None.
