@@ -28,11 +28,11 @@ namespace WelteZa.Components.PnlWidget
 
 				case ExchangeType.FuturesSmartX:
 					{
-						var markPrice = marketData.BestAsk * cross_factor;
+						var buyPrice = marketData.BestAsk * cross_factor;
 
 						// The buy divisor has no zero guard, and a decimal division by zero throws
 						// DivideByZeroException. BestBid is used the same way below.
-						var buy = marketData.QuoteDeposit * marketData.Leverage / (markPrice + markPrice * marketData.Leverage - marketData.MarkPrice * marketData.Leverage);
+						var buy = marketData.QuoteDeposit * marketData.Leverage / (buyPrice + buyPrice * marketData.Leverage - marketData.MarkPrice * marketData.Leverage);
 						var bestBidPrice = marketData.BestBid;
 						var sell = marketData.QuoteDeposit * marketData.Leverage / bestBidPrice;
 
@@ -43,9 +43,9 @@ namespace WelteZa.Components.PnlWidget
 
 				case ExchangeType.CoinMSmartX:
 					{
-						var markPrice = marketData.BestAsk * cross_factor;
+						var buyPrice = marketData.BestAsk * cross_factor;
 
-						var buy = marketData.BaseDeposit * marketData.Leverage * (markPrice + markPrice * marketData.Leverage - marketData.MarkPrice * marketData.Leverage) / security.ContractSize;
+						var buy = marketData.BaseDeposit * marketData.Leverage * (buyPrice + buyPrice * marketData.Leverage - marketData.MarkPrice * marketData.Leverage) / security.ContractSize;
 						var bestBidPrice = marketData.BestBid;
 						var sell = marketData.BaseDeposit * marketData.Leverage * bestBidPrice / security.ContractSize;
 
