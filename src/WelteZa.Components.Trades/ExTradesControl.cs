@@ -136,11 +136,11 @@ namespace WelteZa.Components.Trades
          // still updated.
          if (levels.MaxTotalVolume != decimal.Zero)
          {
-            double askTotalVolume = (double)(levels.TotalAsksVolume / levels.MaxTotalVolume);
-            asksTotalVolume.Update(levels.ShowTotalVolumes, string.Format(levels.NumberFormatInfo, "{0:F}", levels.TotalAsksVolume), askTotalVolume);
+            double askVolumePercentage = (double)(levels.TotalAsksVolume / levels.MaxTotalVolume);
+            asksTotalVolume.Update(levels.ShowTotalVolumes, string.Format(levels.NumberFormatInfo, "{0:F}", levels.TotalAsksVolume), askVolumePercentage);
 
-            double bidTotalVolume = (double)(levels.TotalBidsVolume / levels.MaxTotalVolume);
-            bidsTotalVolume.Update(levels.ShowTotalVolumes, string.Format(levels.NumberFormatInfo, "{0:F}", levels.TotalBidsVolume), bidTotalVolume);
+            double bidVolumePercentage = (double)(levels.TotalBidsVolume / levels.MaxTotalVolume);
+            bidsTotalVolume.Update(levels.ShowTotalVolumes, string.Format(levels.NumberFormatInfo, "{0:F}", levels.TotalBidsVolume), bidVolumePercentage);
          }
 
          levelsPanel.UpdateData(levels);
