@@ -29,11 +29,7 @@ namespace WelteZa.Components.Trades
             this.SpreadChartBidPen = new Pen(this.SpreadChartBidBrush, 1);
         }
 
-        /// <summary>
-        /// The dependency property is named TransparentProperty, but it is registered under the
-        /// name TransparentBrush. Bindings and styles must use TransparentBrush.
-        /// </summary>
-        public static readonly DependencyProperty TransparentProperty =
+        public static readonly DependencyProperty TransparentBrushProperty =
             DependencyProperty.Register(
                 nameof(TransparentBrush),
                 typeof(Brush),
@@ -42,8 +38,8 @@ namespace WelteZa.Components.Trades
 
         public Brush TransparentBrush
         {
-            get { return (Brush)GetValue(TransparentProperty); }
-            set { SetValue(TransparentProperty, value); }
+            get { return (Brush)GetValue(TransparentBrushProperty); }
+            set { SetValue(TransparentBrushProperty, value); }
         }
 
         public static readonly DependencyProperty TextBrushProperty =
