@@ -44,11 +44,11 @@ namespace WelteZa.Processing.Clusters.WPF
 
         #endregion //Visible
 
-        #region member: Rounder
+        #region member: Grid size
 
-        private int rounder;
+        private int gridSize;
 
-        #endregion //Rounder
+        #endregion //Grid size
 
         #region member: Alignment
 
@@ -77,7 +77,7 @@ namespace WelteZa.Processing.Clusters.WPF
         internal void UpdateSettings(ClusterCommonSettings settings)
         {
             FieldHelper.SetValue(ref visible, settings.ShowGridLines, InvalidateVisual);
-            FieldHelper.SetValue(ref rounder, settings.GridSize, InvalidateVisual);
+            FieldHelper.SetValue(ref gridSize, settings.GridSize, InvalidateVisual);
             FieldHelper.SetValue(ref alignment, settings.GridAlignment, InvalidateVisual);
         }
 
@@ -90,7 +90,7 @@ namespace WelteZa.Processing.Clusters.WPF
         {
             // Any unset or zero input disables drawing, so a hidden grid or zero grid size costs
             // nothing.
-            if (!visible || rounder == 0 || topLevel == decimal.Zero || levelsStep == decimal.Zero || levelsCount == 0)
+            if (!visible || gridSize == 0 || topLevel == decimal.Zero || levelsStep == decimal.Zero || levelsCount == 0)
                 return;
 
             var start = new Point(0, 0);
@@ -113,7 +113,7 @@ namespace WelteZa.Processing.Clusters.WPF
             // so the y offset stays aligned with the values.
             foreach (var level in tracker)
             {
-                if (level.IsMultipleOf(levelsStep, rounder))
+                if (level.IsMultipleOf(levelsStep, gridSize))
                 {
                     dc.DrawLine(ExClustersDrawers.GridPen, rect.TopLeft, rect.TopRight);
                 }
