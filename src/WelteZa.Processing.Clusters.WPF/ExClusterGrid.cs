@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using WelteZa.Common;
@@ -65,7 +64,7 @@ namespace WelteZa.Processing.Clusters.WPF
                 FieldHelper.SetValue(ref levelsStep, tracker.Step, InvalidateVisual);
                 // The level count comes from the tracker as a collection of prices; a zero count
                 // skips rendering.
-                FieldHelper.SetValue(ref levelsCount, ((IReadOnlyCollection<decimal>)tracker).Count, InvalidateVisual);
+                FieldHelper.SetValue(ref levelsCount, tracker.Count, InvalidateVisual);
             }
             else
             {
