@@ -18,11 +18,11 @@ namespace WelteZa.Processing.Clusters.WPF
 
         #endregion //drawer
 
-        #region member: Volume type
+        #region member: Label type
 
-        private ClusterLabelType volumeType;
+        private ClusterLabelType labelType;
 
-        #endregion //Volume type
+        #endregion //Label type
 
         #region member: Scale format
 
@@ -40,8 +40,8 @@ namespace WelteZa.Processing.Clusters.WPF
 
         internal ClusterLabelType Type
         {
-            get => this.volumeType;
-            set => FieldHelper.SetValue(ref this.volumeType, value, InvalidateVisual);
+            get => this.labelType;
+            set => FieldHelper.SetValue(ref this.labelType, value, InvalidateVisual);
         }
 
         #endregion //Type
