@@ -138,7 +138,7 @@ namespace WelteZa.Processing.Clusters.WPF
             if (!string.IsNullOrWhiteSpace(text))
             {
                 var title = target.label;
-                var leftPoint = new Point(2, 0);
+                var leftPoint = new Point(LeftTextMargin, 0);
                 var rightPoint = new Point(target.RenderSize.Width, 0);
 
                 // Unknown scale formats draw nothing; None uses the drawer's default brush.
