@@ -170,8 +170,8 @@ namespace WelteZa.Processing.Clusters.WPF
 				return;
 			}
 
-			var increment = domTrackRange.Step / orderBook.PriceRange.Increment;
-			var domOrderBook = orderBook.Aggregate((int)increment);
+			var multiplicator = domTrackRange.Step / orderBook.PriceRange.Increment;
+			var domOrderBook = orderBook.Aggregate((int)multiplicator);
 
 			if (domTrackRange.Step != localTrackRange.Step)
 			{
