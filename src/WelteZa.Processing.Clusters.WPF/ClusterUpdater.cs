@@ -221,7 +221,7 @@ namespace WelteZa.Processing.Clusters.WPF
 				return false;
 			}
 
-			if (domTrackRange.Count == decimal.Zero)
+			if (domTrackRange.Count == 0)
 			{
 				return false;
 			}
