@@ -72,13 +72,13 @@ namespace WelteZa.Processing.Clusters.WPF
             SyncChildCount(values.Length);
 
             var i = 0;
-            foreach (var style in values)
+            foreach (var valueSettings in values)
             {
                 var panel = this[i];
 
                 // Per-column bars are turned off only while a single histogram is drawn.
                 panel.HistogramEnabled = !showSingleHistogram;
-                panel.UpdateSettings(style);
+                panel.UpdateSettings(valueSettings);
 
                 i++;
             }
