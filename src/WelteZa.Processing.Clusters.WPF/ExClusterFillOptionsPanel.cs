@@ -165,14 +165,14 @@ namespace WelteZa.Processing.Clusters.WPF
         {
             base.ArrangeCore(finalRect);
 
-            var point = 0d;
+            var currentLeft = 0d;
             foreach (var child in Items)
             {
                 // Arrange places columns in the same order and gaps as measure, keeping both
                 // widths equal.
-                var rect = new Rect(point, 0, child.DesiredSize.Width, finalRect.Height);
+                var rect = new Rect(currentLeft, 0, child.DesiredSize.Width, finalRect.Height);
                 child.Arrange(rect);
-                point += child.DesiredSize.Width + ExClusterValuesPanel.Margin.Right;
+                currentLeft += child.DesiredSize.Width + ExClusterValuesPanel.Margin.Right;
             }
         }
 
