@@ -256,10 +256,10 @@ internal class GridBotSettingsViewModel : ExNotifyBase
             requireInit = false;
 
             var security = instrumentKey.GetSecurity();
-            var price = security.Price;
+            var priceRange = security.Price;
             // Rounding step is ten price increments; example: with increment 0.01 the step is 0.1,
             // so a bid of 12.34 rounds to the nearest 0.1.
-            var step = price.Multiply(10).Increment;
+            var step = priceRange.Multiply(10).Increment;
 
             initPrice = bidPrice.RoundToStep(step);
             initQuantity = security.GetMinLot(initPrice);
