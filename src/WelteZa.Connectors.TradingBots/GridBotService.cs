@@ -39,7 +39,7 @@ internal class GridBotService : ITradingBotService
     public TradingBotStatistic? Statistic => statistic;
 
     internal IInstrumentKey InstrumentKey => instrumentKey;
-    internal IBookTicker BoorTicker => bookTicker;
+    internal IBookTicker BookTicker => bookTicker;
     internal IUserPosition UserPosition => userPosition;
     internal IUserBalance UserBalance => userBalance;
     internal ISecurity Security => security;

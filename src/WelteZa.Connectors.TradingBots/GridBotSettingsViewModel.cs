@@ -76,7 +76,7 @@ namespace WelteZa.Connectors.TradingBots
 
         public IInstrumentKey InstrumentKey => instrumentKey;
 
-        public IBookTicker BoorTicker => bookTicker;
+        public IBookTicker BookTicker => bookTicker;
         public IUserPosition UserPosition => userPosition;
 
         public string Message
@@ -305,7 +305,7 @@ namespace WelteZa.Connectors.TradingBots
 
         void OnUpdateTimer()
         {
-            OnPropertyChanged(nameof(BoorTicker));
+            OnPropertyChanged(nameof(BookTicker));
             OnPropertyChanged(nameof(UserPosition));
 
             // A market initial price follows the book. Buy uses the best bid and sell uses the

@@ -59,7 +59,7 @@ namespace WelteZa.Connectors.TradingBots
 
         public IInstrumentKey InstrumentKey => instrumentKey;
 
-        public IBookTicker BoorTicker => bookTicker;
+        public IBookTicker BookTicker => bookTicker;
         public IUserPosition UserPosition => userPosition;
 
         public string Message
@@ -200,7 +200,7 @@ namespace WelteZa.Connectors.TradingBots
 
         void OnUpdateTimer()
         {
-            OnPropertyChanged(nameof(BoorTicker));
+            OnPropertyChanged(nameof(BookTicker));
             OnPropertyChanged(nameof(UserPosition));
 
             // A zero commission is filled from the maker rate of the security through the setter,
