@@ -16,14 +16,14 @@ internal static class GridBotExtensions
         if (price == decimal.Zero) return decimal.Zero;
         var security = key.GetSecurity();
         var range = security.Price;
-        var a = range.Accuracy;
-        var i = range.Increment;
+        var accuracy = range.Accuracy;
+        var increment = range.Increment;
         // A zero rate means "not given" and falls back to the instrument's maker commission, so an
         // explicit zero rate cannot be requested.
         commissionRate = commissionRate == decimal.Zero ? security.MakerCommissionRate : commissionRate;
         // Doubled because one grid round trip pays commission on both the buy and the sell.
-        var com = commissionRate * 2;
-        return decimal.Round(price * com + i * IncrementCoerce, a);
+        var roundTripRate = commissionRate * 2;
+        return decimal.Round(price * roundTripRate + increment * IncrementCoerce, accuracy);
     }
 
     /// <summary>

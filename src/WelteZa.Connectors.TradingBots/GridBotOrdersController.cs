@@ -112,9 +112,9 @@ internal class GridBotOrdersController
         for (int i = 0, c = 0; c < maxOrdersCount && i < MaxOrdersPerInit; c++)
         {
             last += gridStep;
-            var o = OrderCreate(last);
-            if (o is null) continue;
-            result[c] = o;
+            var newOrder = OrderCreate(last);
+            if (newOrder is null) continue;
+            result[c] = newOrder;
             i++;
         }
 

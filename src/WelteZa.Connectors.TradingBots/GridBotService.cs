@@ -205,19 +205,19 @@ internal class GridBotService : ITradingBotService
     {
         if (settings.InitQuantity == decimal.Zero)
         {
-            var l = ObjectPool.GetList<IExchangeOrder>();
+            var list = ObjectPool.GetList<IExchangeOrder>();
             
             var price = ticker.GetOrderLimitPrice(OrderSide.Buy, settings.GridStepBuy);
             var buy = buyOrders.OrderCreate(price);
-            l.Add(buy);
+            list.Add(buy);
 
             // The sell price is offset from the buy price by twice the sell step.
             price += settings.GridStepSell * instrumentKey.GetSecurity().Price.Increment * 2;
             var sell = sellOrders.OrderCreate(price);
-            l.Add(sell);
+            list.Add(sell);
             
-            l.Where(x => x != null).ToArray().OrdersInit();
-            ObjectPool.Return(l);
+            list.Where(x => x != null).ToArray().OrdersInit();
+            ObjectPool.Return(list);
             
             return;
         }
@@ -225,10 +225,10 @@ internal class GridBotService : ITradingBotService
         var side = settings.GetInitOrderSide();
         // Without a starting quantity the grid opens around market, and otherwise one entry order
         // is placed on the side given by GetInitOrderSide.
-        var p = ticker.GetOrderLimitPrice(side, 1);
-        var q = settings.InitQuantity;
+        var limitPrice = ticker.GetOrderLimitPrice(side, 1);
+        var quantity = settings.InitQuantity;
         (side == OrderSide.Buy ? buyOrders : sellOrders)
-            .OrderCreate(p, q)
+            .OrderCreate(limitPrice, quantity)
             .OrderInit();
     }
 
