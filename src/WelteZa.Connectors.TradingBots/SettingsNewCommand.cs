@@ -41,8 +41,8 @@ internal class SettingsNewCommand : ExNotifyBase, ICommand
 	public void Execute(object? parameter)
 	{
 		// The parameter must be a boxed TradingBotType, otherwise this throws.
-		var type = parameter is TradingBotType type1
-			? type1
+		var type = parameter is TradingBotType botType
+			? botType
 			: throw new NotSupportedException("TradingBotType expected");
 
 		switch (type)
