@@ -40,8 +40,8 @@ namespace WelteZa.Connectors.TradingBots
 
             // These handlers are removed in Dispose. Otherwise the static manager would keep this
             // table and its rows alive.
-            TradingBotsManager.Added += GridBotSettingsAdded;
-            TradingBotsManager.Removed += GridBotSettingsRemoved;
+            TradingBotsManager.Added += TradingBotSettingsAdded;
+            TradingBotsManager.Removed += TradingBotSettingsRemoved;
 
             foreach (var value in TradingBotsManager.GetItems())
             {
@@ -67,17 +67,17 @@ namespace WelteZa.Connectors.TradingBots
 
         public override void Dispose()
         {
-            TradingBotsManager.Added -= GridBotSettingsAdded;
-            TradingBotsManager.Removed -= GridBotSettingsRemoved;
+            TradingBotsManager.Added -= TradingBotSettingsAdded;
+            TradingBotsManager.Removed -= TradingBotSettingsRemoved;
             base.Dispose();
         }
 
-        void GridBotSettingsAdded(TradingBotSettings settings)
+        void TradingBotSettingsAdded(TradingBotSettings settings)
         {
             items.Add(CreateViewModel(settings));
         }
 
-        void GridBotSettingsRemoved(TradingBotSettings settings)
+        void TradingBotSettingsRemoved(TradingBotSettings settings)
         {
             // First throws if no row holds these settings. The row is disposed before removal so
             // that its connector subscription is released.
