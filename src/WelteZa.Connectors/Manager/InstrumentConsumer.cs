@@ -3,17 +3,12 @@ using WelteZa.Connectors.Common;
 
 namespace WelteZa.Connectors.Manager
 {
-	public interface IMarketConsumer
-	{
-		IDisposable SubscribeAllUserBalances(Action<IUserBalance> handler);
-	}
-
 	/// <summary>
 	/// Market data of the current instrument. On each instrument change the subscriptions made by
 	/// SubscribeAction are dropped, the ChangedInstrument handlers run, and SubscribeAction runs
 	/// again for the new instrument.
 	/// </summary>
-	public class InstrumentConsumer : IMarketConsumer, IDisposable
+	public class InstrumentConsumer : IDisposable
 	{
 		private readonly DisposableAction<IInstrumentKey> instrumentChanged = new DisposableAction<IInstrumentKey>();
 		private IDisposable? subscription;
